@@ -1,25 +1,19 @@
 using System;
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Mathematics.Infraestrutura.Extensions;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.CaracteristicasEquipamentosDosEsquemas.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosAplicando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.DispositivosAplicando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposAplicacao;
-using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Dispositivos;
-using Solribex.Maquina.Mensagens.ModuloControlador.AplicandoNatureza.Escopo.Leitura;
-using Solribex.Maquina.Mensagens.ModuloControlador.AplicandoNatureza.Integracao;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposControlador;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
-using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Escopo.Leitura;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
-using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Escopo.Leitura;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
-using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Escopo.Escrita;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Escopo.Escrita;
+using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 
@@ -142,6 +136,36 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 porcentagemNivelDoTanqueAlarmeAtual = value;
                 OnPropertyChanged(nameof(LitrosNivelAlarmeAtual));
             }
+        }
+
+        /// <summary>
+        /// Loads the spraying controller's record, or has it created as the tank and dose screens
+        /// do, and shows its capacity and its alarm level, which the record keeps as a percentage
+        /// of the capacity, in litres.
+        /// </summary>
+        protected override async Task OnRunStarting(IdentidadeTipoControlador[] input)
+        {
+            var tipoControlador = input.FirstOrDefault(x => x.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Pulverizacao);
+            var resultSessao = await bus.Send(new ObterSessaoDoDispositivo()).WithSync();
+            if (tipoControlador == null || !resultSessao.TryGetValue(out var sessao, out _))
+                return;
+
+            var identidadeDispositivo = sessao.Identidade.IdentidadeDispositivo;
+            var tipo = (IdentidadeTipoControladorPulverizacao)tipoControlador.Valor;
+            var result = await RepositorioDispositivoControlandoPulverizacao.Obter(bus, identidadeDispositivo, identidadeDispositivo, tipo).WithSync();
+            if (!result.TryGetValue(out dispositivoControlando, out _))
+            {
+                var resultAplicando = await RepositorioDispositivoAplicandoPulverizacao.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo).WithSync();
+                if (!resultAplicando.TryGetValue(out _, out _))
+                    return;
+
+                result = await RepositorioDispositivoControlandoPulverizacao.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo, tipo, new Metre(3)).WithSync();
+                if (!result.TryGetValue(out dispositivoControlando, out _))
+                    return;
+            }
+
+            CapacidadeDoTanque = CapacidadeDoTanqueAtual = dispositivoControlando.Parametros.CapacidadeDoTanque ?? 0f;
+            LitrosNivelAlarme = LitrosNivelAlarmeAtual = CapacidadeDoTanque * (dispositivoControlando.Parametros.PorcentagemNivelDoTanqueAlarme ?? 0f) / 100f;
         }
 
         /// <summary>

@@ -9,8 +9,6 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposControlador;
-using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
-using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;

@@ -21,7 +21,6 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using Solribex.Threading;
-using Command = Solribex.Presentation.View.Command;
 
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasGeraisDeConfiguracao;
 
@@ -428,7 +427,7 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),
-            false));
+            true));
 
         await ContextSwitcher.SwitchTo(synchronizationContext);
             
@@ -462,7 +461,7 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),
-            false));
+            true));
 
         await ContextSwitcher.SwitchTo(synchronizationContext);
             

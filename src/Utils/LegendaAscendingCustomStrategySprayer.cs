@@ -68,5 +68,29 @@ public partial class LegendaAscendingCustomStrategySprayer : LegendWithPaint
 
     public Collection<Legenda> GetLegendas() => this.legendas;
 
+    /// <summary>
+    /// Splits iniData..endData into `levels` equal bands, in ascending order. The first band takes
+    /// iniColor, the last endColor, and the ones between blend the two evenly.
+    /// </summary>
+    private void CreateDataAscendingColorLegend()
+    {
+        float passo = (this.endData - this.iniData) / this.levels;
+        for (int i = 0; i < this.levels; i++)
+        {
+            float peso = this.levels == 1 ? 0f : i / (float)(this.levels - 1);
+            var cor = new Color(
+                Misturar(this.iniColor.A, this.endColor.A, peso),
+                Misturar(this.iniColor.R, this.endColor.R, peso),
+                Misturar(this.iniColor.G, this.endColor.G, peso),
+                Misturar(this.iniColor.B, this.endColor.B, peso));
+            float minimo = this.iniData + (i * passo);
+            float maximo = i == this.levels - 1 ? this.endData : minimo + passo;
+            this.legendas.Add(new Legenda(cor, minimo, maximo));
+            this.ranges.Add(new ColorRange(cor, new Paint(this.paintSize, cor, this.fill), minimo, maximo));
+        }
+    }
+
+    private static byte Misturar(byte inicio, byte fim, float peso) => (byte)Math.Round(inicio + ((fim - inicio) * peso));
+
     public IEnumerable<ColorRange> GetRanges() => this.ranges.ToEnumerable();
 }
