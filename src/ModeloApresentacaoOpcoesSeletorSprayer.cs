@@ -2,21 +2,10 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoNenhum;
+using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TransistorVeiculoNenhum;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Maquina.Controladores.ModeloApresentacao.Options;
-using Solribex.Maquina.Mensagens.Configuracoes.ModuloMaquina.PulverizacaoGuias.Eventos.EventosTs;
-using Solribex.Maquina.Mensagens.Configuracoes.ModuloMaquina.PulverizacaoGuias.Eventos.EventosWls;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Config;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Frequencia;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Nivel;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Pressao;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Vazao;
-using Solribex.Maquina.Mensagens.ModuloMaquina.Informacoes.Velocidade;
-using Solribex.Maquina.Mensagens.ModuloMaquina.PulverizacaoGuias.Eventos.EventosTs;
-using Solribex.Maquina.Mensagens.ModuloMaquina.PulverizacaoGuias.Eventos.EventosWls;
-using Solribex.Maquina.Mensagens.ModuloMaquina.PulverizacaoGuias.Logs;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesPulverizacao.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 
@@ -27,7 +16,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
     /// in the same order as the six factories passed to its constructor, so that order must stay in
     /// step with the type arguments.
     /// </summary>
-    public class ModeloApresentacaoOpcoesSeletorSprayer : AplicativoSprayer<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia3D, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia3D>
+    public class ModeloApresentacaoOpcoesSeletorSprayer : AplicativoSprayer<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoNenhum, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoNenhum, ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia3D, ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia3D>
     {
         private ICommand _comandoVoltar;
         private ICommand _btnConfiguracao;
@@ -38,8 +27,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
           , SynchronizationContext synchronizatonContext
           , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, SessaoDoDispositivo, Void>> fabrica0
           , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, SessaoDoDispositivo, Void>> fabrica1
-          , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, SessaoDoDispositivo, Void>> fabrica2
-        , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, SessaoDoDispositivo, Void>> fabrica3
+          , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoNenhum, SessaoDoDispositivo, Void>> fabrica2
+        , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoNenhum, SessaoDoDispositivo, Void>> fabrica3
         , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia3D, SessaoDoDispositivo, Void>> fabrica4
         , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia3D, SessaoDoDispositivo, Void>> fabrica5)
            : base(bus, messageDialog, synchronizatonContext, navigationController, fabrica0, fabrica1, fabrica2, fabrica3, fabrica4

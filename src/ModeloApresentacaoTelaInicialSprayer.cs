@@ -8,45 +8,22 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.AcoesTemporarias.ModeloApresentacaoCalibracaoSprayer;
-using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.AcoesTemporarias.ModeloApresentacaoLigarPressurizacaoCultivo;
-using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.AcoesTemporarias.ModeloApresentacaoTestarBocos;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasMenus;
-using Solribex.Dominio.Mensagens.ModuloOperacao;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Framework.Modelo.UnitOfWork;
-using Solribex.Framework.Modelo.UnitOfWork.Data;
 using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarAplicativo.Aplicativos;
-using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarControlador;
-using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarOperacao;
 using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarTrabalho;
-using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarVeiculo;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosAplicativo;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.Aplicativos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.ConfiguracaoAplicativos;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.DispositivosAplicativo;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.ConfiguracaoControladores;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.ConfiguracoesControlador;
-using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloBase.Locais;
-using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.DispositivosRecursos.ModuloSprayer.SessoesPlanejadas;
-using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloCapacidade.Dispositivos.ModuloControladores.ModuloSprayer.Sensores;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
-using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracoesControlador;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
-using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo;
-using Solribex.Maquina.Mensagens.ModuloCapacidade.Locais;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
-using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
-using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoAplicativo.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
-using Solribex.Maquina.Mensagens.Pulverizacao.ModuloCapacidade.Dispositivos;
-using Solribex.Maquina.Mensagens.Pulverizacao.ModuloCapacidade.Dispositivos.Dados;
 using Solribex.Presentation.View;
-using Solribex.Presentation.View.Resources;
 using Solribex.Presentation.View.UseCase;
 using Solribex.Threading;
 
@@ -460,7 +437,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
                             break;
                     }
 
-                    if (isConfigurationActive)
+                    if (!isConfigurationActive)
                     {
                         return;
                     }

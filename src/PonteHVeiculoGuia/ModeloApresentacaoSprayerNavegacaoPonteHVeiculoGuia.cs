@@ -2,9 +2,7 @@ using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Reso
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasGeraisDeConfiguracao;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Infraestrutura.Dependency;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Sensores;
@@ -13,7 +11,6 @@ using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicac
 using Solribex.Maquina.Controladores.Mensagens.Pulverizacao.ComandoPulverizacaoEspecifico;
 using Solribex.Maquina.Controladores.ModeloAplicacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
-using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador.ModeloAplicacaoControladorVeiculo;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador.VeiculoGuia;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
@@ -22,7 +19,6 @@ using Solribex.Mathematics.Infraestrutura.Shapefile;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Legends;
 using Solribex.Presentation.View;
@@ -76,7 +72,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 fabricaApresentacaoDoseTaxaFixa,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoTanque, Tuple<IdentidadeTipoControlador, float>, Void>>
                 fabricaApresentacaoConfiguracaoTanque,
-            Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>>
+            Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>>
                 fabricaApresentacaoListaDeAlarmes,
             Factory<PresenterBase<ModeloApresentacaoTesteDeCalibracao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTesteDeCalibracao,
             Factory<PresenterBase<ModeloApresentacaoSimularVelocidade, IdentidadeTipoControlador, Void>> fabricaApresentacaoSimularTrabalho)
@@ -487,7 +483,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     { Colors.Red, Colors.Yellow, Colors.Green, Colors.Blue }, 0, 3);
 
         private readonly Solribex.Mathematics.Model.Drawing.LegendWithPaint legendaTelemetriaContinua =
-            new LegendasSprayer(new Solribex.Mathematics.Model.Drawing.Color(150, 0, 255, 0),
+            new LegendaAscendingCustomStrategySprayer(new Solribex.Mathematics.Model.Drawing.Color(150, 0, 255, 0),
                 new Solribex.Mathematics.Model.Drawing.Color(150, 255, 0, 0), 0, 10, 0, 4);
 
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoTanque, Tuple<IdentidadeTipoControlador,
@@ -496,7 +492,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private readonly Factory<PresenterBase<ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], float?>>
             fabricaApresentacaoDoseTaxaFixa;
 
-        private readonly Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>>
+        private readonly Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>>
             fabricaApresentacaoListaDeAlarmes;
 
         private readonly Factory<PresenterBase<ModeloApresentacaoTesteDeCalibracao, IdentidadeTipoControlador, Void>>

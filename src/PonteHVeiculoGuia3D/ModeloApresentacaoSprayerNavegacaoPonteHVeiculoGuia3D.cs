@@ -3,10 +3,6 @@ using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Tela
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils;
 using Solribex.Framework.Aplicacao;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Infraestrutura.Dependency;
-using Solribex.Kernel;
-using Solribex.Kernel.Log;
-using Solribex.Kernel.Mathematics;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosAplicando;
@@ -32,14 +28,12 @@ using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoCont
 using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Controladores.Mensagens.Pulverizacao.ComandoPulverizacaoEspecifico;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloGeneric.EventoGenerico.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Presentation.View;
-using Solribex.Presentation.View.Rendering.LegendGTK;
 using Solribex.Presentation.View.UseCase;
 using System;
 using System.Collections.Generic;
@@ -55,7 +49,6 @@ using Solribex.Mathematics.Infraestrutura.Shapefile;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
-using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Legends;
@@ -696,7 +689,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private readonly LegendWithPaint legendaTelemetriaApontamentoAlarme = new LegendaFixa(Colors.Red, new(1, Colors.Red, apontamento: true));
         private readonly LegendWithPaint legendaTelemetriaApontamentoAlarmeResumida = new LegendaCustomColorStrategy(new[] { Colors.Red, Colors.Yellow, Colors.Green, Colors.Blue }, 0, 3, 1, true);
-        private readonly LegendWithPaint legendaTelemetriaContinua = new LegendasSprayer(new(150, 0, 255, 0), new(150, 255, 0, 0), 0, 10, 0, 4);
+        private readonly LegendWithPaint legendaTelemetriaContinua = new LegendaAscendingCustomStrategySprayer(new(150, 0, 255, 0), new(150, 255, 0, 0), 0, 10, 0, 4);
 
         #region Commands
 

@@ -1,18 +1,12 @@
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.Requests;
 using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
-using Solribex.Maquina.Controladores.Mensagens.Operacoes.Gerais;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador;
-using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador.Base;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Veiculo;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens;
-using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
 using Solribex.Mathematics.Model;
 using Solribex.Presentation.View;
 using System.Threading;
-using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Base;
 
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoNenhum;
 

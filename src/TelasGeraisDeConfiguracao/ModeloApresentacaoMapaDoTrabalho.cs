@@ -8,6 +8,7 @@ using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
@@ -24,11 +25,8 @@ using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho;
 using System.Resources;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Resources;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloCapacidade.Trabalhos.Excecoes;
 using AvisosTelemetriaContinua = Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.AvisosTelemetriaContinua;
 using Dados = Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.AplicativosPresentationModels;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.AplicativosPresentationModels;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Indicadores;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Sensores;
@@ -416,6 +414,23 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             }
             var ignore = await bus.Send(new LigarPerspectiva(identidadeMapa, false)).NoSync();
             ignore = await bus.Send(new SelecionarVeiculo(new Solribex.Mapa.Mensagens.Veiculos.Dados.IdentidadeMapaVeiculo(identidadeMapa, 255))).NoSync();
+        }
+
+        private async Task DesenharContorno()
+        {
+            // The boundary is the one imported on the navigation screens and kept with the job. It
+            // is kept for the framing and drawn on a layer of its own, projected from its own
+            // first vertex as the framing projects it.
+            if (identidadeMapa == null || sessaoDoDispositivo == null) return;
+            var consulta = await bus.Send(new ObterTrabalho(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, identidadeTrabalho)).NoSync();
+            if (!consulta.TryGetValue(out var trabalho, out _) || trabalho.Bordadura is not { } bordadura) return;
+
+            contornoTrabalho = bordadura;
+            var identidadeLayerContorno = await bus.Send(new CadastrarLayerImutavel(identidadeMapa, LayerType.POLYGON_2D)).NoSync();
+            if (identidadeLayerContorno == null) return;
+            var ignore = await bus.Send(new CadastrarPoligonoImutavel(identidadeLayerContorno,
+                bordadura.ToUtm(new UtmZoneRelative(bordadura[0])).ToMetrePolygon(), 0)).NoSync();
+            ignore = await bus.Send(new RedesenharMapa(identidadeMapa)).NoSync();
         }
 
         private async Task PrencherTelemetriasContinuas()

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Solribex.Dominio.Mensagens.ModuloOperacao;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Resources;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Framework.Modelo.Consulta;
@@ -416,5 +415,41 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
             IndicadoresVeiculo.VelocidadeMedia +=
                 indicadoresVeiculo.VelocidadeMedia < 500 ? indicadoresVeiculo.VelocidadeMedia : 0;
         }
+    }
+
+    private void SomaIndicadoresPulverizacao(IndicadoresPulverizacao indicadoresPulverizacao)
+    {
+        // Same pattern as the vehicle figures: a null total takes the session's value, a set total
+        // adds it (null adding 0). The total area is the field's, not summed: the latest session
+        // that has one sets it.
+        IndicadoresPulverizacao.AreaPercorridaHectare = Somar(IndicadoresPulverizacao.AreaPercorridaHectare, indicadoresPulverizacao.AreaPercorridaHectare);
+        IndicadoresPulverizacao.AreaTotal = indicadoresPulverizacao.AreaTotal ?? IndicadoresPulverizacao.AreaTotal;
+        IndicadoresPulverizacao.ProdutoAplicado = Somar(IndicadoresPulverizacao.ProdutoAplicado, indicadoresPulverizacao.ProdutoAplicado);
+
+        // The yield is summed over the sessions that have one and counted, so the caller's
+        // division by countRendimento gives their mean.
+        if (indicadoresPulverizacao.RendimentoHectare is not null)
+        {
+            countRendimento++;
+            IndicadoresPulverizacao.RendimentoHectare = Somar(IndicadoresPulverizacao.RendimentoHectare, indicadoresPulverizacao.RendimentoHectare);
+        }
+    }
+
+    private static float? Somar(float? total, float? valor) => total is null ? valor : total + (valor ?? 0);
+
+    private void GerarPorcentagem()
+    {
+        // Each vehicle time as a share of the three together. With no time recorded the texts
+        // stay as they were.
+        float trabalhando = IndicadoresVeiculo.TempoTrabalhando ?? 0;
+        float translado = IndicadoresVeiculo.TempoTranslado ?? 0;
+        float parado = IndicadoresVeiculo.TempoParado ?? 0;
+        float total = trabalhando + translado + parado;
+        if (total <= 0)
+            return;
+
+        TrabalhadoPorcentagem = $"{100 * trabalhando / total:0.#}%";
+        EmTransladoPorcentagem = $"{100 * translado / total:0.#}%";
+        ParadoPorcentagem = $"{100 * parado / total:0.#}%";
     }
 }

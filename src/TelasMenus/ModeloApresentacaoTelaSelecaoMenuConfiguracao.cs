@@ -6,7 +6,6 @@ using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.ConfiguracaoAplicativos;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
-using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.AvisosConfiguracaoAplicativo;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Presentation.View;

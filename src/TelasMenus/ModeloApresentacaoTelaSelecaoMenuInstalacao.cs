@@ -11,7 +11,6 @@ using System.Windows.Input;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
 using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarControladores;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasGeraisDeConfiguracao;
-using Solribex.Outros;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase;
 
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasMenus
@@ -188,7 +187,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             await navigationController
                 .PushAsync(fabricaApresentacaoSistemaConfiguracaoOperador.Create(),
                     identidadesTiposControlador.First(x =>
-                        x.IdentidadeTipoAplicacao == TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao))
+                        x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao))
                 .WithSync();
         private async void FuncaoBtnConfigBarraDeLuz() =>
             await navigationController

@@ -98,7 +98,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // stays as it was.
             if (!consultaObterSessaoDoDispositivo.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso1))
             {
-                await messageDialog.ShowAsync(PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1.ToString(), null, EventLevel.Warning, MessageDialogResult.Ok)
+                await messageDialog.ShowAsync(PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1.ToString(), null, EventLevel.Warning, MessageDialogResult.OK)
                     .WithSync();
                 return;
             }

@@ -6,39 +6,26 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Solribex.Framework.Aplicacao;
 using System.Collections.ObjectModel;
-using Solribex.Infraestrutura.Dependency.Factory;
-using Solribex.Infraestrutura.Dependency.DependencyInjection;
-using Solribex.Infraestrutura.Dependency.ObjectFactory;
 using Solribex.Framework.Aplicacao.Messaging;
-using Solribex.Maquina.Controladores.Mensagens.Pulverizacao;
+using ComandoPulverizacaoEspecifico = Solribex.Maquina.Controladores.Mensagens.Pulverizacao.ComandoPulverizacaoEspecifico;
 using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
-using Solribex.Presentation.View.UseCase.Guard;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador.VeiculoGuia;
 using System.Collections.Specialized;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Mathematics.Model.Dimensions;
+using PlaneAngle = Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
 using Solribex.Mathematics.Infraestrutura.Shapefile;
-using Solribex.Mathematics.Model.GeoMapping;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Resources;
 using System.Threading;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
-using Solribex.Framework.Aplicacao.Command;
 using Solribex.Maquina.Controladores.Mensagens.Controladores;
-using Solribex.Presentation.View.UseCase.Command;
-using Solribex.Presentation.View.UseCase.Run;
-using Solribex.Presentation.View.UseCase.Output;
 using System.Windows.Input;
-using Solribex.Presentation.View.Command;
-using Solribex.Presentation.View.UseCase.Input.Tuple;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils;
-using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Intefaces;
 using Solribex.Maquina.Controladores.Mensagens;
 
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TransistorVeiculoGuia;
@@ -172,7 +159,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 	/// ranges given here.
 	/// </summary>
 	private readonly Solribex.Mathematics.Model.Drawing.LegendWithPaint legendaTelemetriaContinua =
-		new Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils.LegendasSprayer(
+		new Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils.LegendaAscendingCustomStrategySprayer(
 			new Solribex.Mathematics.Model.Drawing.Color(150,0,255,0),
 			new Solribex.Mathematics.Model.Drawing.Color(150,255,0,0),
 			0,
@@ -767,7 +754,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 				TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes,
 				IdentidadeTrabalho>(
 					this.fabricaApresentacaoListaDeAlarmes.Create(),
-				IdentidadeTrabalho);
+				ModeloAplicacaoControladorVeiculoGuia.TrabalhoSelecionado.Identidade);
 
 	}
 

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.TelasGeraisDeConfiguracao;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Resources;
-using Solribex.Dominio.Mensagens.General.Result;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Framework.Modelo;
 using Solribex.Mathematics.Model.Dimensions;
@@ -12,7 +11,6 @@ using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Infraestrutura.Shapefile;
 using Solribex.Mathematics.Model.Geographic;
-using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 using Solribex.Mathematics.Model.Legends;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
@@ -23,7 +21,6 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.DispositivosAplicando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Indicadores;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.ProducaoControlador;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposControlador;
@@ -31,12 +28,10 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarm
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.DispositivosAplicando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Indicadores;
-using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.ProducaoControlador;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.TiposControlador;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Controladores.Mensagens.Pulverizacao.ComandoPulverizacaoEspecifico;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
@@ -65,7 +60,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			Colors.Green,
 			Colors.Blue
 		}, 0f, 3f, 1f, true);
-		private readonly LegendWithPaint legendaTelemetriaContinua = new Utils.LegendasSprayer(new Color(150, 0, 255, 0),
+		private readonly LegendWithPaint legendaTelemetriaContinua = new Utils.LegendaAscendingCustomStrategySprayer(new Color(150, 0, 255, 0),
 			new Color(150, 255, 0, 0), 0f, 10f, 0f, 4);
 
 		public ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia3D(Bus bus,
@@ -694,7 +689,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
 		private async System.Threading.Tasks.Task FuncaoListaAlarmes()
 		{
-			await navigationController.PushAsync(fabricaApresentacaoListaDeAlarmes.Create(), IdentidadeTrabalho)
+			await navigationController.PushAsync(fabricaApresentacaoListaDeAlarmes.Create(), ModeloAplicacaoControladorVeiculoGuia.TrabalhoSelecionado.Identidade)
 				.WithSync();
 		}
 

@@ -127,7 +127,7 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulveriza
 
 namespace Solribex.Maquina.Controladores.Mensagens.Controladores
 {
-    public enum AvisosControlador { Sucesso = 0, DefinicaoPendente, ControladorNaoInicializado, ValorInvalido }
+    public enum AvisosControlador { Sucesso = 0, Nenhum = 0, SemPendencias = 0, CommandAccepted = 0, DefinicaoPendente, ControladorNaoInicializado, ValorInvalido }
 }
 
 namespace Solribex.Maquina.Controladores.Mensagens.Pulverizacao.ComandoPulverizacaoEspecifico

@@ -11,7 +11,11 @@ namespace Solribex.Dominio.Mensagens.ModuloCapacidade.Dados
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
 {
-    public record IdentidadeTrabalho(Guid Valor);
+    public record IdentidadeTrabalho(Guid Valor)
+    {
+        /// <summary>No job (the empty identity).</summary>
+        public IdentidadeTrabalho() : this(Guid.Empty) { }
+    }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados
@@ -51,12 +55,12 @@ namespace Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposControlador
 {
-    public enum IdentidadeTipoControladorPulverizacao : ushort { PulverizacaoPonteH = 1, PulverizacaoTransistor = 2 }
+    public enum IdentidadeTipoControladorPulverizacao : ushort { PulverizacaoPonteH = 1, PulverizacaoTransistor = 2, Pulverizador = PulverizacaoPonteH }
 }
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.TiposControlador
 {
-    public enum IdentidadeTipoControladorVeiculo : ushort { VeiculoNenhum = 1, VeiculoGuia = 2 }
+    public enum IdentidadeTipoControladorVeiculo : ushort { VeiculoNenhum = 1, VeiculoGuia = 2, GuiaViaExterna = VeiculoGuia }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados

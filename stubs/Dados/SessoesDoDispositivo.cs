@@ -16,6 +16,8 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
         public Guid? IdentidadeVeiculo { get; set; }
 
         public IdentidadeTrabalho? IdentidadeTrabalho { get; set; }
+
+        public ComandoSessaoDoDispositivo Copiar() => (ComandoSessaoDoDispositivo)MemberwiseClone();
     }
 
     public class ConfiguracaoSessaoDoDispositivo

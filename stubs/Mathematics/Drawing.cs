@@ -13,7 +13,17 @@ namespace Solribex.Mathematics.Model.Drawing
     }
 
     /// <summary>How a shape is painted: line size, colour, filled or not.</summary>
-    public readonly record struct Paint(float Size, Color Color, bool Fill = true);
+    public readonly partial record struct Paint(float Size, Color Color, bool Fill = true);
+
+    /// <summary>A legend that gives each value a colour and a paint.</summary>
+    public interface LegendWithPaint
+    {
+        Color GetColor(float value);
+
+        Paint GetPaint(float value);
+
+        IEnumerable<Legends.ColorRange> GetRanges();
+    }
 }
 
 namespace Solribex.Mathematics.Model.Legends
@@ -25,16 +35,6 @@ namespace Solribex.Mathematics.Model.Legends
 
     /// <summary>A colour over a value range, as a legend lists it.</summary>
     public record ColorRange(Color Color, Paint Paint, float Min, float Max);
-
-    /// <summary>A legend that gives each value a colour and a paint.</summary>
-    public interface LegendWithPaint
-    {
-        Color GetColor(float value);
-
-        Paint GetPaint(float value);
-
-        IEnumerable<ColorRange> GetRanges();
-    }
 
     public static class LegendExtensions
     {
