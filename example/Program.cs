@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Input;
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer;
-using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarAplicativo.Aplicativos;
+using Solribex.Mapa.Mensagens;
 using Solribex.Terminal;
 
 var direto = args.Contains("--direto");
@@ -18,6 +18,8 @@ if (indiceDados >= 0)
     armazem.Carregar(File.ReadAllText(args[indiceDados + 1]));
 host.MessageDialog.Mostrar = texto => Console.WriteLine($"  [mensagem] {texto}");
 host.NavigationController.TopoAlterado += Vista.Suprir;
+// The file dialog reads the path of the chosen file from the next input line.
+host.Container.Resolver<Solribex.Presentation.View.OpenFileDialog>().Escolher = _ => Task.FromResult(Console.ReadLine()?.Trim());
 
 Task inicio = Task.CompletedTask;
 contexto.Executar(() => inicio = direto
@@ -49,7 +51,7 @@ Console.WriteLine(inicio.IsCompleted ? "Fim: o aplicativo terminou." : "Fim.");
 /// <summary>What a view does: supplies what views supply, shows a screen, forwards an input.</summary>
 internal static class Vista
 {
-    /// <summary>Supplies what a view supplies to its model: the culture setter and the map.</summary>
+    /// <summary>Supplies what a view supplies to its model: the culture setter and the map renderer.</summary>
     public static void Suprir(object? tela)
     {
         foreach (var p in tela?.GetType().GetProperties() ?? [])
@@ -60,6 +62,8 @@ internal static class Vista
                     CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = cultura;
                     Console.WriteLine($"  [cultura] {cultura.Name}");
                 }));
+            if (p.PropertyType == typeof(IMapa3DLight) && p.CanWrite && p.GetValue(tela) is null)
+                p.SetValue(tela, new Mapa3DLight());
         }
     }
 
@@ -102,14 +106,20 @@ internal static class Vista
         return alvo.IsEnum ? Enum.Parse(alvo, valor) : Convert.ChangeType(valor, alvo, CultureInfo.InvariantCulture);
     }
 
-    private static string Texto(object? valor) => valor switch
+    /// <summary>A value as text; an object that has no text of its own shows its properties, one level deep.</summary>
+    private static string Texto(object? valor) => Texto(valor, 0);
+
+    private static string Texto(object? valor, int nivel) => valor switch
     {
         null => "(nada)",
         string s => s,
         ICommand => "(comando)",
         Delegate => "(ação)",
-        IEnumerable itens => "[" + string.Join(", ", itens.Cast<object?>().Select(Texto)) + "]",
+        IEnumerable itens => "[" + string.Join(", ", itens.Cast<object?>().Select(i => Texto(i, nivel))) + "]",
         IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
-        _ => valor.ToString() ?? "",
+        _ when valor.ToString() is { } texto && texto != valor.GetType().ToString() => texto,
+        _ when nivel > 0 => valor.GetType().Name,
+        _ => "{" + string.Join(", ", valor.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            .Where(p => p.GetIndexParameters().Length == 0).Select(p => $"{p.Name}={Texto(p.GetValue(valor), nivel + 1)}")) + "}",
     };
 }

@@ -30,34 +30,6 @@ public class NavegacaoTests
 {
     public enum Tela { PonteH, PonteH3D, Transistor, Transistor3D }
 
-    /// <summary>
-    /// A configuration on the own base, doing what the four configurations of the start do: base
-    /// start, then the navigation screen with the same handed-in commands, then back.
-    /// </summary>
-    public class Configuracao<TNav, TPulv>(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizationContext,
-        NavigationController navigationController, MonitorDispositivos monitorDispositivos, ModeloAplicacaoControladorVeiculoGuia veiculo,
-        TPulv pulv, Factory<PresenterBase<TNav, Collection<Tuple<TypeOfCommand, ICommand>>, Void>> fabrica)
-        : ModeloApresentacaoConfiguracaoPulverizacaoVeiculo(bus, messageDialog, synchronizationContext, navigationController, monitorDispositivos, veiculo, pulv)
-        where TNav : PresentationModelBase<Collection<Tuple<TypeOfCommand, ICommand>>, Void>
-        where TPulv : ModeloAplicacaoControladorPulverizacao
-    {
-        protected override IdentidadeConfiguracaoAplicativo IdentidadeConfiguracaoAplicativo => new(IdentidadeAplicativo, 0);
-
-        protected override async Task OnRunStarting(SessaoDoDispositivo input)
-        {
-            await base.OnRunStarting(input).WithSync();
-            Collection<Tuple<TypeOfCommand, ICommand>> comandos =
-            [
-                new(TypeOfCommand.Inicializar, ComandoInicializar), new(TypeOfCommand.AlterarStatus, ComandoAlteraStatus),
-                new(TypeOfCommand.AlterarCorteSecao, ComandoAlterarCorteSecao), new(TypeOfCommand.AlterarStatusSecao, ComandoAlteraStatusSecao),
-            ];
-            if (typeof(TNav) == typeof(ModeloApresentacaoSprayerNavegacaoPonteHVeiculoGuia3D))
-                comandos.Add(new(TypeOfCommand.AlterarCorteSecaoSecao, ComandoAlterarCorteSecaoSecao));
-            await NavigationController.PushAsync<TNav, Collection<Tuple<TypeOfCommand, ICommand>>>(fabrica.Create(), comandos).WithSync();
-            await FuncaoVoltar().WithSync();
-        }
-    }
-
     private sealed class Cenario
     {
         public Ambiente Ambiente { get; } = new();
@@ -75,10 +47,10 @@ public class NavegacaoTests
             Ambiente.Host.Container.Resolver<OpenFileDialog>().Escolher = _ => Task.FromResult<string?>(Arquivos.Dequeue());
             Configuracao = tela switch
             {
-                Tela.PonteH => Abrir<ModeloApresentacaoSprayerNavegacaoPonteHVeiculoGuia, ModeloAplicacaoControladorPulverizacaoPonteH>(),
-                Tela.PonteH3D => Abrir<ModeloApresentacaoSprayerNavegacaoPonteHVeiculoGuia3D, ModeloAplicacaoControladorPulverizacaoPonteH>(),
-                Tela.Transistor => Abrir<ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia, ModeloAplicacaoControladorPulverizacaoTransistor>(),
-                _ => Abrir<ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia3D, ModeloAplicacaoControladorPulverizacaoTransistor>(),
+                Tela.PonteH => Abrir<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia>(),
+                Tela.PonteH3D => Abrir<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia3D>(),
+                Tela.Transistor => Abrir<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia>(),
+                _ => Abrir<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia3D>(),
             };
             Navegacao = Ambiente.Topo!;
             // The H-bridge 3D screen keeps Inicializar for its view instead of running it.
@@ -86,10 +58,8 @@ public class NavegacaoTests
                 Executar(Navegacao.ComandoInicializar);
         }
 
-        private ModeloApresentacaoConfiguracaoPulverizacaoVeiculo Abrir<TNav, TPulv>()
-            where TNav : PresentationModelBase<Collection<Tuple<TypeOfCommand, ICommand>>, Void>
-            where TPulv : ModeloAplicacaoControladorPulverizacao
-            => Ambiente.Abrir<Configuracao<TNav, TPulv>, SessaoDoDispositivo, Void>(Ambiente.Armazem.Sessao!);
+        private ModeloApresentacaoConfiguracaoPulverizacaoVeiculo Abrir<TConfiguracao>() where TConfiguracao : ModeloApresentacaoConfiguracaoPulverizacaoVeiculo
+            => Ambiente.Abrir<TConfiguracao, SessaoDoDispositivo, Void>(Ambiente.Armazem.Sessao!);
 
         public void Executar(object comando) => Ambiente.Executar((ICommand)comando);
 

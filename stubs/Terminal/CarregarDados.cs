@@ -6,7 +6,16 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos;
 using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Sensores;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Sensores;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
+using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
+using Solribex.Mathematics.Model.Geographic;
 
 namespace Solribex.Terminal
 {
@@ -14,7 +23,9 @@ namespace Solribex.Terminal
     {
         /// <summary>
         /// Fills the store from JSON: device serial number and language, operator, vehicle, stored
-        /// sprayer configuration, and jobs with their alarms (see the README for the format).
+        /// sprayer configuration, and jobs with their alarms, work sessions (indicators by name) and
+        /// telemetry sections (points as [latitude, longitude], sensor values by name); the README
+        /// shows the format.
         /// </summary>
         public void Carregar(string json)
         {
@@ -43,13 +54,34 @@ namespace Solribex.Terminal
                 var trabalho = CriarTrabalho(item.GetProperty("nome").GetString()!);
                 if (item.TryGetProperty("selecionado", out var selecionado) && selecionado.GetBoolean())
                     Sessao!.Comando.IdentidadeTrabalho = trabalho.Identidade;
-                foreach (var alarme in item.TryGetProperty("alarmes", out var alarmes) ? alarmes.EnumerateArray() : default)
+                foreach (var alarme in Itens(item, "alarmes"))
                 {
-                    var aplicacao = alarme.GetProperty("aplicacao").GetString() == "Veiculo" ? IdentidadeTipoAplicacao.Veiculo : IdentidadeTipoAplicacao.Pulverizacao;
-                    RegistrarAlarme(trabalho.Identidade, new IdentidadeAlarme(aplicacao, alarme.GetProperty("alarme").GetUInt16()),
+                    RegistrarAlarme(trabalho.Identidade, new IdentidadeAlarme(Aplicacao(alarme), alarme.GetProperty("alarme").GetUInt16()),
                         alarme.GetProperty("quando").GetDateTime(), alarme.TryGetProperty("resumido", out var resumido) && resumido.GetBoolean());
+                }
+                foreach (var sessao in Itens(item, "sessoes"))
+                {
+                    var indicadores = sessao.GetProperty("indicadores").EnumerateObject().Select(p => new ValorIndicador(new IdentidadeIndicador(p.Name), p.Value.GetSingle()));
+                    SessoesDeTrabalho.Add(new SessaoDeTrabalho(new IdentidadeTrabalhoPorAplicacao(trabalho.Identidade, Aplicacao(sessao)), new ColecaoValorIndicador([.. indicadores])));
+                }
+                foreach (var telemetria in Itens(item, "telemetria"))
+                {
+                    var aplicacao = Aplicacao(telemetria);
+                    var fabrica = aplicacao == IdentidadeTipoAplicacao.Veiculo ? typeof(FabricaIdentidadeSensorVeiculo) : typeof(FabricaIdentidadeSensorPulverizacao);
+                    var secoes = Itens(telemetria, "secoes").Select(secao => new SecaoTelemetriaContinuaGeometria(
+                        new GeoPolygon2D([.. Itens(secao, "pontos").Select(p => new Position2D(new ArcDegree(p[0].GetDouble()), new ArcDegree(p[1].GetDouble())))]),
+                        new ColecaoValorSensor([.. secao.GetProperty("sensores").EnumerateObject().Select(p =>
+                            new ValorSensor((IdentidadeSensor)fabrica.GetProperty(p.Name)!.GetValue(null)!, p.Value.GetSingle()))])));
+                    TelemetriasContinua.Add(new TelemetriaContinuaGeometria(new IdentidadeTrabalhoPorAplicacao(trabalho.Identidade, aplicacao), [.. secoes]));
                 }
             }
         }
+    
+
+        private static IEnumerable<JsonElement> Itens(JsonElement elemento, string nome)
+            => elemento.TryGetProperty(nome, out var itens) ? itens.EnumerateArray() : [];
+
+        private static IdentidadeTipoAplicacao Aplicacao(JsonElement elemento)
+            => elemento.GetProperty("aplicacao").GetString() == "Veiculo" ? IdentidadeTipoAplicacao.Veiculo : IdentidadeTipoAplicacao.Pulverizacao;
     }
 }
