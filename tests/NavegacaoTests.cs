@@ -137,7 +137,7 @@ public class NavegacaoTests
         Assert.Equal((false, false), c.LigarEAbrir(c.Navegacao.ComandoSimularTrabalho, typeof(ModeloApresentacaoSimularVelocidade)));
 
         c.Executar(c.Navegacao.ComandoListaAlarmes);
-        Assert.Single(Assert.IsType<ModeloApresentacaoListaDeAlarmes>(c.Ambiente.Topo).PaginacaoAlarmes);
+        Assert.Single(Assert.IsType<TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes>(c.Ambiente.Topo).PaginacaoAlarmes);
     }
 
     /// <summary>Writes one shapefile (with its .shx and .dbf) and gives the folder.</summary>

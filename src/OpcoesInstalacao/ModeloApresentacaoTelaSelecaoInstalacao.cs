@@ -22,8 +22,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
     {
         private readonly NavigationController navigationController;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoVeiculoVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoVeiculoVeiculo;
-        private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoConfiguracaoGps, Tuple<IdentidadeAplicativo, IdentidadeTipoControlador>, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps;
-        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador[], Void>> fabricaApresentacaoSistemaConfiguracaoValvula;
+        private readonly Factory<PresenterBase<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps, Void, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps;
+        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoSistemaConfiguracaoValvula;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoSecao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoSecao;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfigurarTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfigurarTanque;
@@ -38,8 +38,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private ICommand btnConfigAplicativo;
 
         public ModeloApresentacaoTelaSelecaoInstalacao(NavigationController navigationController, Factory<PresenterBase<ModeloApresentacaoConfiguracaoVeiculoVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoVeiculoVeiculo,
-            Factory<PresenterBase<ModeloApresentacaoTelaSelecaoConfiguracaoGps, Tuple<IdentidadeAplicativo, IdentidadeTipoControlador>, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps,
-            Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador[], Void>> fabricaApresentacaoSistemaConfiguracaoValvula,
+            Factory<PresenterBase<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps, Void, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps,
+            Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoSistemaConfiguracaoValvula,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoSecao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoSecao,
             Factory<PresenterBase<ModeloApresentacaoConfigurarTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfigurarTanque)
@@ -61,8 +61,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             BtnConfigAplicativo = new SynchronizedCommand(FuncaoBtnConfigAplicativo);
             identidadeAplicativo = new IdentidadeAplicativo();
             // Defaults used until OnRunStarting replaces them: index 0 is the vehicle controller
-            // type and index 1 the spraying one. The GPS command always reads index 0, so any
-            // array placed here needs at least one element.
+            // type and index 1 the spraying one. The operator command takes the spraying entry, so
+            // any array placed here needs one.
             identidadesTiposControlador = new IdentidadeTipoControlador[2];
 
             identidadesTiposControlador[0] = new IdentidadeTipoControlador(FabricaIdentidadeTipoAplicacao.Veiculo, 1);
@@ -158,8 +158,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         protected override Task OnRunStarting(Tuple<IdentidadeAplicativo, IdentidadeTipoControlador[]> input)
         {
             // Replaces the constructor defaults with the caller's values. The array is stored as
-            // given, so the GPS command later reads element 0 of whatever the caller passed; an
-            // empty array makes that command throw.
+            // given, so the operator command later looks for the spraying entry in whatever the
+            // caller passed; an array without one makes that command throw.
             identidadeAplicativo = input.Item1;
             identidadesTiposControlador = input.Item2;
             return Task.CompletedTask;
@@ -178,16 +178,15 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private async void FuncaoBtnConfigVeiculo() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoVeiculoVeiculo>(fabricaApresentacaoConfiguracaoVeiculoVeiculo.Create()).WithSync();
 
         /// <summary>
-        /// Passes only the first controller type with the application identity, pairing the GPS
-        /// page with the vehicle controller when the defaults are in use.
+        /// Opens the GPS menu, which takes no input.
         /// </summary>
-        private async void FuncaoBtnConfigGps() => await navigationController.PushAsync<ModeloApresentacaoTelaSelecaoConfiguracaoGps, Tuple<IdentidadeAplicativo, IdentidadeTipoControlador>>(fabricaApresentacaoTelaSelecaoConfiguracaoGps.Create(), new Tuple<IdentidadeAplicativo, IdentidadeTipoControlador>(identidadeAplicativo, identidadesTiposControlador[0])).WithSync();
+        private async void FuncaoBtnConfigGps() => await navigationController.PushAsync<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps>(fabricaApresentacaoTelaSelecaoConfiguracaoGps.Create()).WithSync();
 
         /// <summary>
-        /// Named for valve setup but opens the operator page, handing it the full controller type
-        /// array.
+        /// Named for valve setup but opens the operator page, handing it the spraying controller
+        /// type.
         /// </summary>
-        private async void FuncaoBtnConfigAplicativo() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador[]>(fabricaApresentacaoSistemaConfiguracaoValvula.Create(), identidadesTiposControlador).WithSync();
+        private async void FuncaoBtnConfigAplicativo() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador>(fabricaApresentacaoSistemaConfiguracaoValvula.Create(), identidadesTiposControlador.First(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao)).WithSync();
 
         private async void FuncaoBtnConfigBarraDeLuz() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo>(fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo.Create()).WithSync();
 

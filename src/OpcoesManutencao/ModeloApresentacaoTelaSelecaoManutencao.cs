@@ -13,7 +13,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
     public class ModeloApresentacaoTelaSelecaoManutencao : PresentationModelBase<Void, Void>
     {
         private readonly NavigationController navigationController;
-        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental;
+        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental;
         private Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador[] identidadesTiposControlador;
 
 
@@ -21,7 +21,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// Commands are get-only and set here, so the view binds once and they never change.
         /// </summary>
         public ModeloApresentacaoTelaSelecaoManutencao(NavigationController navigationController,
-            Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental
+            Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental
             )
         {
             this.navigationController = navigationController;
@@ -55,9 +55,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private async void FuncaoConfigurarValvula()
         {
-            // Creates a fresh valve setup presenter per press and hands it the identity array
-            // owned by this menu.
-            await navigationController.PushAsync(this.fabricaApresentacaoConfiguracaoControladorFluxoIncremental.Create(), identidadesTiposControlador).WithSync();
+            // Creates a fresh valve setup presenter per press and hands it the spraying identity
+            // from the array owned by this menu.
+            await navigationController.PushAsync(this.fabricaApresentacaoConfiguracaoControladorFluxoIncremental.Create(), identidadesTiposControlador.FirstOrDefault(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao, new IdentidadeTipoControlador())).WithSync();
         }
     }
 }

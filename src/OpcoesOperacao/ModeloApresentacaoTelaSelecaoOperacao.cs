@@ -8,27 +8,27 @@ using Solribex.Presentation.View.UseCase;
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.OpcoesOperacao
 {
     /// <summary>
-    /// Operation menu: each command pushes one screen, and only the dose and work simulation
-    /// screens receive the controller type identities.
+    /// Operation menu: each command pushes one screen; the dose screen receives the controller
+    /// type identities, the calibration and work simulation screens the spraying one.
     /// </summary>
     public class ModeloApresentacaoTelaSelecaoOperacao : PresentationModelBase<Void, Void>
     {
         private readonly NavigationController navigationController;
-        private readonly Factory<PresenterBase<PonteHVeiculoGuia.ModeloApresentacaoDoseTaxaFixaPonteHVeiculoGuia, IdentidadeTipoControlador[], Void>> fabricaApresentacaoDoseTaxaFixa;
+        private readonly Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], float?>> fabricaApresentacaoDoseTaxaFixa;
         private readonly Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfiguracaoTanque;
-        private readonly Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoTesteDeCalibracaoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoTesteCalibracao;
-        private readonly Factory<PresenterBase<ModeloApresentacaoSimularVelocidade, IdentidadeTipoControlador[], Void>> fabricaApresentacaoSimulacaoTrabalho;
+        private readonly Factory<PresenterBase<ModeloApresentacaoTesteDeCalibracao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTesteCalibracao;
+        private readonly Factory<PresenterBase<ModeloApresentacaoSimularVelocidade, IdentidadeTipoControlador, Void>> fabricaApresentacaoSimulacaoTrabalho;
         private readonly Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoListaDeAlarmes, Void, Void>> fabricaApresentacaoListaDeAlarmes;
-        private readonly Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoSistemaInformacaoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoInformacaoDoSistema;
+        private readonly Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModuloPrincipal.ModeloApresentacaoSprayerPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoInformacaoDoSistema;
         private Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador[] identidadesTiposControlador;
 
         public ModeloApresentacaoTelaSelecaoOperacao(NavigationController navigationController,
-            Factory<PresenterBase<PonteHVeiculoGuia.ModeloApresentacaoDoseTaxaFixaPonteHVeiculoGuia, Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador[], Void>> fabricaApresentacaoDoseTaxaFixa,
+            Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoDoseTaxaFixa, Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador[], float?>> fabricaApresentacaoDoseTaxaFixa,
             Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfiguracaoTanque,
-            Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoTesteDeCalibracaoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoTesteCalibracao,
-            Factory<PresenterBase<ModeloApresentacaoSimularVelocidade, Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador[], Void>> fabricaApresentacaoSimulacaoTrabalho,
+            Factory<PresenterBase<ModeloApresentacaoTesteDeCalibracao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTesteCalibracao,
+            Factory<PresenterBase<ModeloApresentacaoSimularVelocidade, Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados.IdentidadeTipoControlador, Void>> fabricaApresentacaoSimulacaoTrabalho,
             Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoListaDeAlarmes, Void, Void>> fabricaApresentacaoListaDeAlarmes,
-            Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModeloApresentacaoSistemaInformacaoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoInformacaoDoSistema
+            Factory<PresenterBase<Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.PonteHVeiculoGuia.ModuloPrincipal.ModeloApresentacaoSprayerPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoInformacaoDoSistema
             )
         {
             this.navigationController = navigationController;
@@ -157,20 +157,20 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// The calibration, tank, alarm and information screens take no input and pick up their
-        /// controllers elsewhere.
+        /// The tank, alarm and information screens take no input and pick up their controllers
+        /// elsewhere.
         /// </summary>
         private async void FuncaoBtnTesteCalibracao()
         {
-            await navigationController.PushAsync(fabricaApresentacaoTesteCalibracao.Create()).WithSync();
+            await navigationController.PushAsync(fabricaApresentacaoTesteCalibracao.Create(), identidadesTiposControlador.FirstOrDefault(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao, new IdentidadeTipoControlador())).WithSync();
         }
 
         /// <summary>
-        /// Work simulation gets the same sprayer and vehicle identities as the dose screen.
+        /// Work simulation gets the sprayer identity from the array the dose screen gets.
         /// </summary>
         private async void FuncaoBtnSimularTrabalho()
         {
-            await navigationController.PushAsync(fabricaApresentacaoSimulacaoTrabalho.Create(), identidadesTiposControlador).WithSync();
+            await navigationController.PushAsync(fabricaApresentacaoSimulacaoTrabalho.Create(), identidadesTiposControlador.FirstOrDefault(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao, new IdentidadeTipoControlador())).WithSync();
         }
 
         private async void FuncaoBtnListaDeAlarmes()

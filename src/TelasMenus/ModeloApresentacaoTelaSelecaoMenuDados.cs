@@ -13,14 +13,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 public class ModeloApresentacaoTelaSelecaoMenuDados : PresentationModelBase<Void, Void>
 {
     private readonly NavigationController navigationController;
-    private readonly Factory<PresenterBase<ModeloApresentacaoMapaDoTrabalho, Void, Void>> fabricaApresentacaoMapaDoTrabalho;
+    private readonly Factory<PresenterBase<PonteHVeiculoGuia.ModeloApresentacaoMapaDoTrabalhoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoMapaDoTrabalho;
     private readonly Factory<PresenterBase<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>> fabricaApresentacaoRelatorioDoTrabalho;
     private readonly Factory<PresenterBase<ModeloApresentacaoGerenciamentoTrabalho, IdentidadeTrabalho, IdentidadeTrabalho>> fabricaTelaGerenciarTrabalho;
 
     private IdentidadeTrabalho identidadeTrabalho;
     public ModeloApresentacaoTelaSelecaoMenuDados(
         NavigationController navigationController,
-        Factory<PresenterBase<ModeloApresentacaoMapaDoTrabalho, Void, Void>> fabricaApresentacaoMapaDoTrabalho,
+        Factory<PresenterBase<PonteHVeiculoGuia.ModeloApresentacaoMapaDoTrabalhoPonteHVeiculoGuia, Void, Void>> fabricaApresentacaoMapaDoTrabalho,
         Factory<PresenterBase<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>> fabricaApresentacaoRelatorioDoTrabalho,
         Factory<PresenterBase<ModeloApresentacaoGerenciamentoTrabalho, IdentidadeTrabalho, IdentidadeTrabalho>> fabricaTelaGerenciarTrabalho)
     {

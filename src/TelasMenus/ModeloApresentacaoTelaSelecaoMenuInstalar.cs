@@ -15,7 +15,7 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
 {
     private readonly NavigationController navigationController;
     private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuInstalacao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoTelaSelecaoInstalacao;
-    private readonly Factory<PresenterBase<ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], Void>> fabricaApresentacaoDoseTaxaFixa;
+    private readonly Factory<PresenterBase<ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], float?>> fabricaApresentacaoDoseTaxaFixa;
     private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuDados, Void, Void>> fabricaApresentacaoTelaSelecaoDados;
     private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuManutencao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTelaSelecaoManutencao;
     private ICommand _comandoVoltar;
@@ -33,7 +33,7 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
     public ModeloApresentacaoTelaSelecaoMenuInstalar(
                 NavigationController navigationController,
                 Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuInstalacao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoTelaSelecaoInstalacao,
-                Factory<PresenterBase<ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], Void>> fabricaApresentacaoDoseTaxaFixa,
+                Factory<PresenterBase<ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], float?>> fabricaApresentacaoDoseTaxaFixa,
                 Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuDados, Void, Void>> fabricaApresentacaoTelaSelecaoDados,
                 Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuManutencao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTelaSelecaoManutencao)
     {

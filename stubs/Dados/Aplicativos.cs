@@ -4,7 +4,7 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.Aplicativos.Dados;
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Aplicativos.Dados
 {
     /// <summary>An application of the terminal.</summary>
-    public record IdentidadeAplicativo(ushort Valor);
+    public partial record IdentidadeAplicativo(ushort Valor);
 }
 
 namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos

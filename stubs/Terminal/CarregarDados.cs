@@ -1,6 +1,7 @@
 // Stand-in for the host terminal's stored data: fills the store from a small JSON file; not this project's code.
 using System.Text.Json;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores;
@@ -22,7 +23,7 @@ namespace Solribex.Terminal
     public partial class Armazem
     {
         /// <summary>
-        /// Fills the store from JSON: device serial number and language, operator, vehicle, stored
+        /// Fills the store from JSON: device serial number and language, operator, vehicle, client, stored
         /// sprayer configuration, and jobs with their alarms, work sessions (indicators by name) and
         /// telemetry sections (points as [latitude, longitude], sensor values by name); the README
         /// shows the format.
@@ -44,6 +45,11 @@ namespace Solribex.Terminal
             {
                 Veiculos.Add(new Veiculo(Guid.NewGuid(), veiculo.GetString()!));
                 Sessao!.Comando.IdentidadeVeiculo = Veiculos[^1].Identidade;
+            }
+            if (raiz.TryGetProperty("cliente", out var cliente))
+            {
+                Clientes.Add(new Cliente(Guid.NewGuid(), cliente.GetString()!));
+                Sessao!.Configuracao.IdentidadeCliente = Clientes[^1].Identidade;
             }
             if (raiz.TryGetProperty("configuracao", out var configuracao))
                 DispositivoAplicativoSprayer = new() { ConfiguracaoPadrao = new IdentidadeConfiguracaoAplicativo(FabricaIdentidadeAplicativo.Sprayer, configuracao.GetUInt16()) };
