@@ -47,8 +47,6 @@ namespace Solribex.Presentation.View
 
         public object? Topo => pilha.Count == 0 ? null : pilha[^1].Model;
 
-        public IReadOnlyList<object> Telas => pilha.Select(x => x.Model).ToList();
-
         public Task PushAsync<TModel>(PresenterBase<TModel, Void, Void> presenter) where TModel : PresentationModelBase<Void, Void>
             => PushAsync<TModel, Void, Void>(presenter, default);
 
@@ -112,7 +110,7 @@ namespace Solribex.Presentation.View
         WaitForTheActionToFinish, SynchronizeWhenCanExecuteChanges, CancelRequest, Ignore
     }
 
-    /// <summary>A command that runs an action or a task; <see cref="Execucao"/> is the last run.</summary>
+    /// <summary>A command that runs an action or a task.</summary>
     public class SynchronizedCommand : ICommand
     {
         private readonly Func<object?, Task> acao;
@@ -126,13 +124,11 @@ namespace Solribex.Presentation.View
         public SynchronizedCommand(Action action, SynchronizationBehavior synchronization = SynchronizationBehavior.Synchronized, bool attachToRunProperty = false)
             => acao = _ => { action(); return Task.CompletedTask; };
 
-        public Task Execucao { get; private set; } = Task.CompletedTask;
-
         public event EventHandler? CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object? parameter) => true;
 
-        public void Execute(object? parameter) => Execucao = acao(parameter);
+        public void Execute(object? parameter) => _ = acao(parameter);
     }
 
     public static class TaskSyncExtensions

@@ -13,7 +13,6 @@ namespace Solribex.Terminal
     public class Container
     {
         private readonly Dictionary<Type, object> instancias = [];
-        private readonly Dictionary<Type, Type> implementacoes = [];
 
         public Container() => Registrar(this);
 
@@ -23,18 +22,12 @@ namespace Solribex.Terminal
             return instancia;
         }
 
-        /// <summary>Serves <typeparamref name="TServico"/> with a new <typeparamref name="TImplementacao"/> each time.</summary>
-        public void Registrar<TServico, TImplementacao>() where TImplementacao : TServico
-            => implementacoes[typeof(TServico)] = typeof(TImplementacao);
-
         public T Resolver<T>() => (T)Resolver(typeof(T));
 
         public object Resolver(Type tipo)
         {
             if (instancias.TryGetValue(tipo, out var instancia))
                 return instancia;
-            if (implementacoes.TryGetValue(tipo, out var implementacao))
-                return Resolver(implementacao);
             if (tipo.IsGenericType && tipo.GetGenericTypeDefinition() == typeof(Factory<>))
             {
                 var alvo = tipo.GetGenericArguments()[0];
