@@ -24,7 +24,7 @@ namespace Solribex.Terminal
     {
         /// <summary>
         /// Fills the store from JSON: device serial number and language, operator, vehicle, client, stored
-        /// sprayer configuration, and jobs with their alarms, work sessions (indicators by name) and
+        /// sprayer configuration, GPS antenna, and jobs with their alarms, work sessions (indicators by name) and
         /// telemetry sections (points as [latitude, longitude], sensor values by name); the README
         /// shows the format.
         /// </summary>
@@ -53,6 +53,8 @@ namespace Solribex.Terminal
             }
             if (raiz.TryGetProperty("configuracao", out var configuracao))
                 DispositivoAplicativoSprayer = new() { ConfiguracaoPadrao = new IdentidadeConfiguracaoAplicativo(FabricaIdentidadeAplicativo.Sprayer, configuracao.GetUInt16()) };
+            if (raiz.TryGetProperty("antena", out var antena))
+                AplicativoSolribex = new() { TipoAntena = antena.GetString() };
             if (!raiz.TryGetProperty("trabalhos", out var trabalhos))
                 return;
             foreach (var item in trabalhos.EnumerateArray())
