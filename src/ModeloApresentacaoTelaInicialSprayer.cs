@@ -533,7 +533,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         /// Tasks the BTN navegacao.
         /// </summary>
 #pragma warning disable S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
-        private async void TaskBtnNavegacao()
+        private async Task TaskBtnNavegacao()
 #pragma warning restore S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
         {
             // Without a device session there is no command to update, so the button does nothing.
@@ -646,7 +646,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         /// Tasks the BTN configuracao.
         /// </summary>
 #pragma warning disable S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
-        private async void TaskBtnConfiguracao()
+        private async Task TaskBtnConfiguracao()
 #pragma warning restore S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
         {
             // Passes the cached controller type. Its value depends on whether

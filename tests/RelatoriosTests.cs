@@ -13,6 +13,7 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.Geographic;
+using Solribex.Presentation.View;
 
 namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Tests;
 
@@ -90,25 +91,35 @@ public class RelatoriosTests
         Sessao(ambiente, trabalho, pulv, ("AreaPercorridaHectare", 3), ("ProdutoAplicado", 70), ("AreaTotal", 30));
         Sessao(ambiente, trabalho, pulv, ("AreaPercorridaHectare", 1), ("RendimentoHectare", 20));
         Sessao(ambiente, outro, pulv, ("AreaPercorridaHectare", 100), ("RendimentoHectare", 99));
-        Sessao(ambiente, trabalho, veic, ("TempoTrabalhando", 30), ("TempoTranslado", 10), ("TempoParado", 10), ("VelocidadeMaxima", 12), ("VelocidadeMedia", 8));
-        Sessao(ambiente, trabalho, veic, ("TempoTrabalhando", 20), ("TempoTranslado", 15), ("TempoParado", 15), ("VelocidadeMaxima", 15), ("VelocidadeMedia", 10));
+        Sessao(ambiente, trabalho, veic, ("TempoTrabalhando", 30), ("TempoTranslado", 10), ("TempoParado", 10), ("VelocidadeMaxima", 12), ("VelocidadeMedia", 8), ("AreaContorno", 4), ("PerimetroContorno", 900));
+        Sessao(ambiente, trabalho, veic, ("TempoTrabalhando", 20), ("TempoTranslado", 15), ("TempoParado", 15), ("VelocidadeMaxima", 15), ("VelocidadeMedia", 10), ("AreaContorno", 6), ("PerimetroContorno", 1100));
 
         var relatorio = ambiente.Abrir<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>(trabalho.Identidade);
 
-        var p = relatorio.IndicadoresPulverizacao;
-        Assert.Equal((6f, 120f, 30f), (p.AreaPercorridaHectare, p.ProdutoAplicado, p.AreaTotal));
-        Assert.Equal(15f, p.RendimentoHectare);
-        var v = relatorio.IndicadoresVeiculo;
-        Assert.Equal((50f, 25f, 25f, 15f, 9f), (v.TempoTrabalhando, v.TempoTranslado, v.TempoParado, v.VelocidadeMaxima, v.VelocidadeMedia));
-        Assert.Equal(("50%", "25%", "25%"), (relatorio.TrabalhadoPorcentagem, relatorio.EmTransladoPorcentagem, relatorio.ParadoPorcentagem));
+        void Conferir()
+        {
+            var p = relatorio.IndicadoresPulverizacao;
+            Assert.Equal((6f, 120f, 30f), (p.AreaPercorridaHectare, p.ProdutoAplicado, p.AreaTotal));
+            Assert.Equal(15f, p.RendimentoHectare);
+            var v = relatorio.IndicadoresVeiculo;
+            Assert.Equal((50f, 25f, 25f, 15f, 9f), (v.TempoTrabalhando, v.TempoTranslado, v.TempoParado, v.VelocidadeMaxima, v.VelocidadeMedia));
+            Assert.Equal((10f, 2000f), (v.AreaContorno, v.PerimetroContorno));
+            Assert.Equal(("50%", "25%", "25%"), (relatorio.TrabalhadoPorcentagem, relatorio.EmTransladoPorcentagem, relatorio.ParadoPorcentagem));
+        }
+        Conferir();
+
+        // The same screen run again starts its totals over.
+        ambiente.Executar(relatorio.ComandoVoltar);
+        ambiente.Contexto.Executar(() => _ = ambiente.Host.NavigationController.PushAsync(new PresenterBase<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>(relatorio), trabalho.Identidade));
+        Conferir();
     }
 
     /// <summary>A job with a boundary, three spraying sections (one without a flow sensor) and vehicle telemetry, opened on its map.</summary>
-    private static (Ambiente, ModeloApresentacaoMapaDoTrabalho, Mapa3DLight, Task<Void>) MapaComTelemetria()
+    private static (Ambiente, ModeloApresentacaoMapaDoTrabalho, Mapa3DLight, Task<Void>) MapaComTelemetria(GeoPolygon2D? bordadura)
     {
         var ambiente = new Ambiente();
         var trabalho = ambiente.Armazem.CriarTrabalho("Talhão 7");
-        trabalho.Bordadura = Quadrado(-22.5, -47.1, 0.01);
+        trabalho.Bordadura = bordadura;
         var pulv = new IdentidadeTrabalhoPorAplicacao(trabalho.Identidade, IdentidadeTipoAplicacao.Pulverizacao);
         var veic = new IdentidadeTrabalhoPorAplicacao(trabalho.Identidade, IdentidadeTipoAplicacao.Veiculo);
         ambiente.Armazem.TelemetriasContinua.Add(new TelemetriaContinuaGeometria(pulv, [
@@ -123,14 +134,14 @@ public class RelatoriosTests
         var tela = ambiente.Abrir<ModeloApresentacaoMapaDoTrabalho, IdentidadeTrabalho, Void>(trabalho.Identidade, out var resultado);
         var mapa = new Mapa3DLight();
         tela.Mapa3DInterface = mapa;
-        Esperar(ambiente, () => tela.DistEntreLinhas != 0 && mapa.Layers.Count == 2 && mapa.Layers.All(l => l.Poligonos.Count > 0));
+        Esperar(ambiente, () => tela.DistEntreLinhas != 0 && mapa.Layers.Count == (bordadura is null ? 1 : 2) && mapa.Layers.All(l => l.Poligonos.Count > 0));
         return (ambiente, tela, mapa, resultado);
     }
 
     [Fact]
     public void J14_Mapa_mostra_medias_um_poligono_por_secao_e_o_contorno_do_trabalho()
     {
-        var (ambiente, tela, mapa, _) = MapaComTelemetria();
+        var (ambiente, tela, mapa, _) = MapaComTelemetria(Quadrado(-22.5, -47.1, 0.01));
 
         Assert.Equal((10f, 9f, 4f, 4f), (tela.MediaLitrosMinutos, tela.MediaVelocidade, tela.MediaErroDose, tela.DistEntreLinhas));
         var secoes = Assert.Single(mapa.Layers, l => l.Poligonos.Count == 3);
@@ -151,7 +162,7 @@ public class RelatoriosTests
     [Fact]
     public async Task J14_Mapa_legenda_invalida_avisa_valida_e_enviada_zoom_e_voltar_descadastra()
     {
-        var (ambiente, tela, mapa, resultado) = MapaComTelemetria();
+        var (ambiente, tela, mapa, resultado) = MapaComTelemetria(Quadrado(-22.5, -47.1, 0.01));
         var secoes = mapa.Layers.Single(l => l.Poligonos.Count == 3);
         Assert.Equal(new Color(255, 255, 0, 0), secoes.Legenda!.GetColor(0.12f));
 
@@ -177,6 +188,41 @@ public class RelatoriosTests
         Assert.Empty(ambiente.Armazem.Mapas);
         Assert.True(resultado.IsCompleted);
         await resultado;
+        Assert.Null(ambiente.Topo);
+    }
+
+    [Fact]
+    public void J14_Mapa_desenha_e_enquadra_a_telemetria_na_origem_do_contorno()
+    {
+        // The boundary starts at its north-west corner; the sections lie inside it.
+        var (ambiente, _, mapa, _) = MapaComTelemetria(new GeoPolygon2D([.. Enumerable.Reverse(Quadrado(-22.5, -47.1, 0.01).Points)]));
+
+        var contorno = mapa.Layers.Single(l => l.Poligonos.Count == 1).Poligonos[0].Poligono.PolyLine2D.Points;
+        var (minX, maxX, minY, maxY) = (contorno.Min(p => p.X), contorno.Max(p => p.X), contorno.Min(p => p.Y), contorno.Max(p => p.Y));
+        Assert.All(mapa.Layers.Single(l => l.Poligonos.Count == 3).Poligonos.SelectMany(p => p.Poligono.PolyLine2D.Points), p =>
+        {
+            Assert.InRange(p.X, minX, maxX);
+            Assert.InRange(p.Y, minY, maxY);
+        });
+        // Framed once the map is filled, without the button: the boundary and a tenth of it on each side.
+        Esperar(ambiente, () => mapa.VistaAerea is not null);
+        Assert.Equal(maxX + ((maxX - minX) / 10), mapa.VistaAerea!.Value.X2, 1);
+        Assert.Equal(maxY + ((maxY - minY) / 10), mapa.VistaAerea!.Value.Y2, 1);
+    }
+
+    [Fact]
+    public void J14_Mapa_sem_contorno_enquadra_a_telemetria_e_sem_mapa_registrado_volta()
+    {
+        var (semContorno, _, mapa, _) = MapaComTelemetria(null);
+        Esperar(semContorno, () => mapa.VistaAerea is not null);
+        var (x1, y1, x2, y2) = mapa.VistaAerea!.Value;
+        Assert.True(x1 < 0 && y1 < 0 && x2 > 100 && y2 > 330);
+
+        var ambiente = new Ambiente();
+        var trabalho = ambiente.Armazem.CriarTrabalho("Talhão 7");
+        var tela = ambiente.Abrir<ModeloApresentacaoMapaDoTrabalho, IdentidadeTrabalho, Void>(trabalho.Identidade, out var resultado);
+        ambiente.Executar(tela.ComandoVoltar);
+        Assert.True(resultado.IsCompleted);
         Assert.Null(ambiente.Topo);
     }
 }

@@ -72,6 +72,7 @@ public class TelasGeraisTests
         Assert.Equal((90f, 100f, 150f), (salvo.Dose1, salvo.Dose2, salvo.Dose3));
         Assert.Equal(90, tela.Dose1Inicio);
 
+        tela.Dose1 = 70;
         ambiente.Executar(tela.ComandoVoltar);
         Assert.Equal(90f, await resultado);
     }
@@ -152,6 +153,25 @@ public class TelasGeraisTests
     }
 
     [Fact]
+    public void J15_Eventos_resumidos_de_pulverizacao_e_de_outra_thread_entram_no_contexto_da_tela()
+    {
+        var ambiente = new Ambiente();
+        var trabalho = new IdentidadeTrabalho(Guid.NewGuid());
+        var tela = ambiente.Abrir<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>(trabalho);
+        var inicio = new DateTime(2026, 5, 1, 8, 0, 0);
+
+        ambiente.Executar(() => ambiente.Armazem.RegistrarAlarme(trabalho, FabricaIdentidadeAlarmePulverizacao.FluxoParado, inicio, resumido: true));
+        Assert.True(Assert.Single(tela.PaginacaoAlarmes).AlarmeResumido);
+
+        // Published from this thread, off the screen's context: the list changes only once the context runs.
+        _ = ambiente.Armazem.RegistrarAlarme(trabalho, FabricaIdentidadeAlarmeVeiculo.VelocidadeMaxima, inicio.AddMinutes(1));
+        tela.LoadPagedItems();
+        Assert.Single(tela.PaginacaoAlarmes);
+        ambiente.Contexto.Bombear();
+        Assert.Equal(2, tela.PaginacaoAlarmes.Count);
+    }
+
+    [Fact]
     public void J15_Trabalho_sem_alarmes_abre_lista_vazia()
     {
         var ambiente = new Ambiente();
@@ -174,6 +194,7 @@ public class TelasGeraisTests
         Assert.Equal(10f, faixas[^1].Max);
         Assert.Equal(verde, legenda.GetColor(-1f));
         Assert.Equal(new Color(150, 85, 170, 0), legenda.GetColor(3f));
+        Assert.Equal(new Color(150, 85, 170, 0), legenda.GetPaint(3f).Color);
         Assert.Equal(vermelho, legenda.GetColor(9f));
         Assert.Equal(vermelho, legenda.GetColor(50f));
         Assert.Throws<InvalidOperationException>(() => new LegendaAscendingCustomStrategySprayer(verde, vermelho, 5f, 5f, 0f, 4));

@@ -169,10 +169,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// Because this is async void, a failure from the save call is not returned to the command
-        /// and surfaces on the synchronization context instead.
+        /// The task goes back to the command, so a failure from the save call is returned to it.
         /// </summary>
-        private async void FuncaoSalvar()
+        private async Task FuncaoSalvar()
         {
             // Without a device, saving stores nothing and only leaves the screen.
             if (dispositivoControlando == null)
@@ -188,8 +187,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // L alarm becomes 1900 L; a 500 L alarm is kept as it is.
             var litrosNivelAlarme = LitrosNivelAlarme < 0.95f * CapacidadeDoTanque ? LitrosNivelAlarme : 0.95f * CapacidadeDoTanque;
             // The device stores the alarm as a percentage of capacity, not in litres. For example,
-            // 1900 L of 2000 L is stored as 95, and 500 L of 2000 L as 25.
-            dispositivoControlando.Parametros.PorcentagemNivelDoTanqueAlarme = 100f * litrosNivelAlarme / CapacidadeDoTanque;
+            // 1900 L of 2000 L is stored as 95, and 500 L of 2000 L as 25. An empty capacity
+            // stores 0.
+            dispositivoControlando.Parametros.PorcentagemNivelDoTanqueAlarme = CapacidadeDoTanque == 0 ? 0 : 100f * litrosNivelAlarme / CapacidadeDoTanque;
 
             var resposta =
                 await RepositorioDispositivoControlandoPulverizacao.Alterar(bus,
@@ -202,9 +202,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             if (resposta == AvisosDispositivoControlando.Sucesso)
             {
                 CapacidadeDoTanqueAtual = CapacidadeDoTanque;
-                // This copies the value as the operator typed it, without the 95% cap applied to
-                // what was stored.
-                LitrosNivelAlarmeAtual = LitrosNivelAlarme;
+                // This copies the value as stored, with the 95% cap applied.
+                LitrosNivelAlarmeAtual = litrosNivelAlarme;
                 ShowPopupSalvar.Execute(null);
             }
         }

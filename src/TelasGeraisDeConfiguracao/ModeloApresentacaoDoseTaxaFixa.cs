@@ -90,11 +90,10 @@ public class ModeloApresentacaoDoseTaxaFixa : PresentationModelBase<IdentidadeTi
                     return;
 
                 // The controlling-device record is created with a fixed length of 3 metres.
-                // Dose1Inicio is not set on this path and keeps its previous value.
                 var result2 = await RepositorioDispositivoControlandoPulverizacao.ObterOuInicializar(bus, identidadeControlador.IdentidadeDispositivo, identidadeControlador.IdentidadeDispositivo, (IdentidadeTipoControladorPulverizacao)tipoControlador.Valor, new Mathematics.Model.Dimensions.Length.Metre(3)).WithSync();
                 if (result2.TryGetValue(out dispositivoControlando, out _))
                 {
-                    Dose1 = dispositivoControlando.Parametros.Dose1 ?? 0f;
+                    Dose1 = Dose1Inicio = dispositivoControlando.Parametros.Dose1 ?? 0f;
                     Dose2 = dispositivoControlando.Parametros.Dose2 ?? 0f;
                     Dose3 = dispositivoControlando.Parametros.Dose3 ?? 0f;
                 }
@@ -133,7 +132,7 @@ public class ModeloApresentacaoDoseTaxaFixa : PresentationModelBase<IdentidadeTi
 
     private async Task FuncaoVoltar()
     {
-        // Leaving returns the current Dose1 as shown on screen, even if it has not been saved.
-        await navigationController.PopAsync(this, Dose1).WithSync();
+        // Leaving returns the first rate as last loaded or saved, not an unsaved edit.
+        await navigationController.PopAsync(this, Dose1Inicio).WithSync();
     }
 }

@@ -402,15 +402,15 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
 
     private async Task FuncaoEventoApontamentoAlarmeAlterada(ApontamentoAlarmeAlterada<SensoresPulverizacao> notification, CancellationToken cancellationToken)
     {
+        // The list and the bound collections are changed only after switching to the UI
+        // synchronization context, because bus events may arrive on another thread.
+        await ContextSwitcher.SwitchTo(synchronizationContext);
+
         // Inserting at index 0 keeps the newest-first order, provided events arrive in time order.
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarme.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarme.Identidade.DataHora.ToDateTime(),
             false));
-
-        // Bound collections are changed only after switching to the UI synchronization context,
-        // because bus events may arrive on another thread.
-        await ContextSwitcher.SwitchTo(synchronizationContext);
             
         // TiposDeAlarme holds each alarm name once, after the "---" entry, so the filter list
         // grows as new names appear.
@@ -424,12 +424,12 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
 
     private async Task FuncaoEventoApontamentoAlarmeResumidoAlterada(ApontamentoAlarmeResumidoAlterada<SensoresPulverizacao> notification, CancellationToken cancellationToken)
     {
+        await ContextSwitcher.SwitchTo(synchronizationContext);
+
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),
             true));
-
-        await ContextSwitcher.SwitchTo(synchronizationContext);
             
         if (!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
         {
@@ -441,12 +441,12 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
 
     private async Task FuncaoEventoApontamentoAlarmeVeiculoAlterada(ApontamentoAlarmeAlterada<SensoresVeiculo> notification, CancellationToken cancellationToken)
     {
+        await ContextSwitcher.SwitchTo(synchronizationContext);
+
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarme.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarme.Identidade.DataHora.ToDateTime(),
             false));
-
-        await ContextSwitcher.SwitchTo(synchronizationContext);
             
         if (!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
         {
@@ -458,12 +458,12 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
 
     private async Task FuncaoEventoApontamentoAlarmeResumidoVeiculoAlterada(ApontamentoAlarmeResumidoAlterada<SensoresVeiculo> notification, CancellationToken cancellationToken)
     {
+        await ContextSwitcher.SwitchTo(synchronizationContext);
+
         listTodasAlarmes.Insert(0, new AlarmData(
             notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),
             true));
-
-        await ContextSwitcher.SwitchTo(synchronizationContext);
             
         if (!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
         {

@@ -264,13 +264,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                 var ignore = await bus.Send(new AlterarVisibilidadeGrid(identidadeMapa, false, false)).NoSync();
                             }
 
-                            // These four tasks are started and not awaited, so they run in no
-                            // fixed order. The framing step may run before the telemetry extents
-                            // are filled. In that case its "all four extents non-zero" test fails
-                            // and no aerial view is set by this call.
+                            // The contour is read before the telemetry, which is projected from
+                            // the contour's origin, and the framing waits for both, so it sees the
+                            // contour and the filled telemetry extents.
                             _ = ConfigurarCamara();
-                            _ = DesenharContorno();
-                            _ = PrencherTelemetriasContinuas();
+                            await DesenharContorno();
+                            await PrencherTelemetriasContinuas();
                             _ = TaskEnquadrarView();
                         }
                     });
@@ -475,11 +474,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                 // This is the starting view distance. TaskEnquadrarView replaces
                                 // it with the framing margin once the extents are known.
                                 var ignore = await bus.Send(new AlterarDistanciaDeVizualizacaoLayerImutavel(identidadeMapaLayerImutavel, 1000f)).NoSync();
-                                // All section polygons are projected relative to one origin, taken
-                                // from the first vertex of the first section that has geometry.
-                                // This keeps their metre coordinates, and the extents built from
-                                // them, in one shared frame.
-                                UtmZoneRelative p = new UtmZoneRelative(primeiraTelemetriaComSecoes.Geometria[0]);
+                                // All section polygons are projected relative to one origin: the
+                                // first vertex of the job's contour, from which the contour is drawn
+                                // and framed, or without one the first vertex of the first section
+                                // that has geometry. This keeps their metre coordinates, and the
+                                // extents built from them, in one shared frame with the contour.
+                                UtmZoneRelative p = new UtmZoneRelative(contornoTrabalho?[0] ?? primeiraTelemetriaComSecoes.Geometria[0]);
                                 int contSecoes = 0;
                                 float totalLitrosPorMinuto = 0;
                                 float totalErroDaDose = 0;
@@ -647,9 +647,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private async Task TaskBtnVoltar()
         {
-            // Without a registered map there is nothing to unregister, and the screen stays open.
-            if (identidadeMapa == null) return;
-            var avisos = await bus.Send(new DescadastrarMapa(identidadeMapa)).WithSync();
+            // Without a registered map there is nothing to unregister, and the screen is left at once.
+            var avisos = identidadeMapa == null ? AvisosMapa.Sucesso : await bus.Send(new DescadastrarMapa(identidadeMapa)).WithSync();
 
             // If unregistering fails, navigation is cancelled, so the user stays on the screen
             // with the error shown.
@@ -685,10 +684,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private async Task TaskEnquadrarView()
         {
-            // Framing needs either the work contour or all four telemetry extents to be non-zero,
-            // and it also needs a registered map.
+            // Framing needs either the work contour or telemetry extents that span an area, and it
+            // also needs a registered map.
             if ((contornoTrabalho != null
-                || (telemetriaMinX != 0 && telemetriaMaxX != 0 && telemetriaMinY != 0 && telemetriaMaxY != 0))
+                || (telemetriaMaxX > telemetriaMinX && telemetriaMaxY > telemetriaMinY))
                 && identidadeMapa != null)
             {
                 // The view is widened by 20% of its size, split evenly on each side. For example,
@@ -703,8 +702,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
                 if (contornoTrabalho != null)
                 {
-                    // The contour is projected from its own first vertex and then merged with the
-                    // telemetry extents.
+                    // The contour is projected from its own first vertex, as the telemetry is, and
+                    // then merged with the telemetry extents.
                     UtmZoneRelative p = new UtmZoneRelative(contornoTrabalho.Value[0]);
 
                     var polygon = contornoTrabalho.Value.ToUtm(p).ToMetrePolygon();

@@ -160,8 +160,12 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
     {
         identidadeTrabalho = input;
 
-        // Reset on every run so a reused screen does not carry a count over from an earlier job.
+        // Reset on every run so a reused screen does not carry a count or totals over from an
+        // earlier run.
         countRendimento = 0;
+        IndicadoresPulverizacao = new();
+        IndicadoresVeiculo = new();
+        TrabalhadoPorcentagem = EmTransladoPorcentagem = ParadoPorcentagem = string.Empty;
 
         // Each indicator method queries the device session and the work sessions on its own.
         // Spraying is summed before vehicle, and the percentages are built only after both totals
@@ -321,7 +325,7 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
         }
         else
         {
-            IndicadoresVeiculo.AreaContorno = indicadoresVeiculo.AreaContorno ?? 0;
+            IndicadoresVeiculo.AreaContorno += indicadoresVeiculo.AreaContorno ?? 0;
         }
 
         if (IndicadoresVeiculo.PerimetroContorno is null)
@@ -330,7 +334,7 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
         }
         else
         {
-            IndicadoresVeiculo.PerimetroContorno = indicadoresVeiculo.PerimetroContorno ?? 0;
+            IndicadoresVeiculo.PerimetroContorno += indicadoresVeiculo.PerimetroContorno ?? 0;
         }
 
         if (IndicadoresVeiculo.DistanciaAplicada is null)
@@ -403,9 +407,8 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
         if (IndicadoresVeiculo.VelocidadeMedia is null)
         {
-            // The first non-null total is taken as is, so the 500 limit is not applied to the
-            // first session that has an average speed.
-            IndicadoresVeiculo.VelocidadeMedia = indicadoresVeiculo.VelocidadeMedia;
+            // The first session's average speed takes the same 500 limit as the later ones.
+            IndicadoresVeiculo.VelocidadeMedia = indicadoresVeiculo.VelocidadeMedia >= 500 ? 0 : indicadoresVeiculo.VelocidadeMedia;
         }
         else
         {
@@ -440,7 +443,7 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
     private void GerarPorcentagem()
     {
         // Each vehicle time as a share of the three together. With no time recorded the texts
-        // stay as they were.
+        // stay empty.
         float trabalhando = IndicadoresVeiculo.TempoTrabalhando ?? 0;
         float translado = IndicadoresVeiculo.TempoTranslado ?? 0;
         float parado = IndicadoresVeiculo.TempoParado ?? 0;

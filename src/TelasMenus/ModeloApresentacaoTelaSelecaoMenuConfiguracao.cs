@@ -151,17 +151,17 @@ public class ModeloApresentacaoTelaSelecaoMenuConfiguracao : PresentationModelBa
     /// Installation and operation screens get the whole controller-type array, so they see every
     /// application the setup lists.
     /// </summary>
-    private async void FuncaoBtnOpcaoInstalacao()
+    private async Task FuncaoBtnOpcaoInstalacao()
     {
         await navigationController.PushAsync(fabricaApresentacaoTelaSelecaoInstalacao.Create(),identidadesTiposControlador).WithSync();
     }
 
-    private async void FuncaoBtnOpcaoOperacao()
+    private async Task FuncaoBtnOpcaoOperacao()
     {
         await navigationController.PushAsync(fabricaApresentacaoDoseTaxaFixa.Create(), identidadesTiposControlador).WithSync();
     }
 
-    private async void FuncaoBtnOpcaoManutencao()
+    private async Task FuncaoBtnOpcaoManutencao()
     {
         // Maintenance edits only the first controller type whose application is spraying; when
         // none matches, a newly constructed IdentidadeTipoControlador is pushed instead, so the

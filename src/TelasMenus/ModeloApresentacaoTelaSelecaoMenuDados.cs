@@ -47,10 +47,10 @@ public class ModeloApresentacaoTelaSelecaoMenuDados : PresentationModelBase<Void
     }
 
     /// <summary>
-    /// async void: the command gets no task back, so an exception from navigation is not observed
-    /// here.
+    /// The command gets the navigation task back, so it sees repeats while it runs and observes
+    /// a failure.
     /// </summary>
-    private async void FuncaoMapaDoTrabalho()
+    private async Task FuncaoMapaDoTrabalho()
     {
         await navigationController.PushAsync(fabricaApresentacaoMapaDoTrabalho.Create());
     }
@@ -59,7 +59,7 @@ public class ModeloApresentacaoTelaSelecaoMenuDados : PresentationModelBase<Void
     /// The job returned by the management screen is kept and sent to it again next time as the
     /// preselected job.
     /// </summary>
-    private async void FuncaoRelatorioDoTrabalho()
+    private async Task FuncaoRelatorioDoTrabalho()
     {
         identidadeTrabalho = await navigationController.PushAsync(fabricaTelaGerenciarTrabalho.Create(), identidadeTrabalho);
         // A null result skips the report; the null also replaces the stored job, so the next pick

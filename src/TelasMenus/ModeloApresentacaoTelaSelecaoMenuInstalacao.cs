@@ -166,14 +166,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// The handlers are async void, so an exception thrown after the first await is not
-        /// returned to the command and cannot be caught by its caller.
+        /// The handlers return their task, so an exception thrown after the first await is
+        /// returned to the command.
         /// </summary>
-        private async void FuncaoBtnConfigVeiculo() =>
+        private async Task FuncaoBtnConfigVeiculo() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoConfiguracaoVeiculoVeiculo.Create()).WithSync();
 
-        private async void FuncaoBtnConfigGps() =>
+        private async Task FuncaoBtnConfigGps() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoTelaSelecaoConfiguracaoGps.Create()).WithSync();
 
@@ -183,13 +183,13 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// and throws on null before a run has set the array. When several match, only the first in
         /// array order is used.
         /// </summary>
-        private async void FuncaoBtnConfigAplicativo() =>
+        private async Task FuncaoBtnConfigAplicativo() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoSistemaConfiguracaoOperador.Create(),
                     identidadesTiposControlador.First(x =>
                         x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao))
                 .WithSync();
-        private async void FuncaoBtnConfigBarraDeLuz() =>
+        private async Task FuncaoBtnConfigBarraDeLuz() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo.Create()).WithSync();
 
@@ -197,7 +197,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// The section screen receives the same array this menu got, so changes it makes to the
         /// elements are seen here too.
         /// </summary>
-        private async void FuncaoBtnConfigSecoes() =>
+        private async Task FuncaoBtnConfigSecoes() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoConfiguracaoSecao.Create(),
                     identidadesTiposControlador).WithSync();
@@ -206,7 +206,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// The tank screen also receives the full array, not only the spraying identity, so it must
         /// select its own entry.
         /// </summary>
-        private async void FuncaoBtnConfigTanque() =>
+        private async Task FuncaoBtnConfigTanque() =>
             await navigationController
                 .PushAsync(fabricaApresentacaoConfigurarTanque.Create(),
                     identidadesTiposControlador).WithSync();

@@ -80,17 +80,17 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
     /// Installation and operation receive the full controller-type array, while maintenance
     /// receives a single entry.
     /// </summary>
-    private async void FuncaoBtnOpcaoInstalacao()
+    private async Task FuncaoBtnOpcaoInstalacao()
     {
         await navigationController.PushAsync(fabricaApresentacaoTelaSelecaoInstalacao.Create(), identidadesTiposControlador);
     }
 
-    private async void FuncaoBtnOpcaoOperacao()
+    private async Task FuncaoBtnOpcaoOperacao()
     {
         await navigationController.PushAsync(fabricaApresentacaoDoseTaxaFixa.Create(), identidadesTiposControlador);
     }
 
-    private async void FuncaoBtnOpcaoManutencao()
+    private async Task FuncaoBtnOpcaoManutencao()
     {
         // Takes the first spraying controller type. When none exists, a new default
         // IdentidadeTipoControlador is passed, so the maintenance screen always gets a non-null
@@ -98,7 +98,7 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
         await navigationController.PushAsync(fabricaApresentacaoTelaSelecaoManutencao.Create(), identidadesTiposControlador.FirstOrDefault(x => x.IdentidadeTipoAplicacao == Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao, new IdentidadeTipoControlador()));
     }
 
-    private async void FuncaoBtnOpcaoDados()
+    private async Task FuncaoBtnOpcaoDados()
     {
         await navigationController.PushAsync(fabricaApresentacaoTelaSelecaoDados.Create());
     }

@@ -39,10 +39,10 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao : PresentationModelBase
         return Task.CompletedTask;
     }
     /// <summary>
-    /// async void: the command cannot await navigation, so a failure while pushing the valve setup
-    /// screen is not observed by the caller.
+    /// The command gets the navigation task, so a failure while pushing the valve setup screen
+    /// is observed by it.
     /// </summary>
-    private async void FuncaoConfigurarValvula()
+    private async Task FuncaoConfigurarValvula()
     {
         await navigationController.PushAsync(fabricaApresentacaoConfiguracaoControladorFluxoIncremental.Create(), identidadTiposControladorPulverizacao);
     }

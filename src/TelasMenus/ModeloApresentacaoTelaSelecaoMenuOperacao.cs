@@ -130,10 +130,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// The push runs inside async void, so a failure while opening the dose screen cannot be
+        /// The push's task goes back to the command, so a failure while opening the dose screen is
         /// observed by the command that invoked it.
         /// </summary>
-        private async void FuncaoBtnConfigDose() =>
+        private async Task FuncaoBtnConfigDose() =>
           await navigationController
              .PushAsync(fabricaApresentacaoDoseTaxaFixa.Create(),
                  identidadesTiposControlador).WithSync();

@@ -90,22 +90,21 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// </summary>
         protected override async Task OnRunStarting(IdentidadeTrabalho input)
         {
+            // Stored before the session check, so the commands push this job even when the name
+            // could not be read.
+            identidadeTrabalho = input;
+
             var consultaObterSessaoDoDispositivo = await bus.Send(
                 new ObterSessaoDoDispositivo())
                 .WithSync();
 
-            // With no session, only a warning is shown; the input is not stored and the job name
-            // stays as it was.
+            // With no session, only a warning is shown and the job name stays as it was.
             if (!consultaObterSessaoDoDispositivo.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso1))
             {
                 await messageDialog.ShowAsync(PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1.ToString(), null, EventLevel.Warning, MessageDialogResult.OK)
                     .WithSync();
                 return;
             }
-
-            // Stored only once a session exists, so the commands push this job only after the
-            // session check has passed.
-            identidadeTrabalho = input;
 
             var consultaTrabalho = await bus.Send(
                 new ObterTrabalho(sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -120,21 +119,21 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// The method is async void because SynchronizedCommand takes a parameterless action; an
-        /// exception from the push is not returned to the command.
+        /// The method returns its task to SynchronizedCommand, so an exception from the push is
+        /// returned to the command.
         /// </summary>
-        private async void FuncaoMapaDoTrabalho()
+        private async Task FuncaoMapaDoTrabalho()
         {
             await navigationController.PushAsync(fabricaApresentacaoMapaDoTrabalho.Create(), identidadeTrabalho)
                 .WithSync();
         }
-        private async void FuncaoRelatorioDoTrabalho()
+        private async Task FuncaoRelatorioDoTrabalho()
         {
             await navigationController.PushAsync(fabricaApresentacaoRelatorioDoTrabalho.Create(), identidadeTrabalho)
                 .WithSync();
         }
 
-        private async void FuncaoListaDeAlarmesDoTrabalho()
+        private async Task FuncaoListaDeAlarmesDoTrabalho()
         {
             await navigationController.PushAsync(fabricaApresentacaoListaDeAlarmes.Create(), identidadeTrabalho)
                 .WithSync();

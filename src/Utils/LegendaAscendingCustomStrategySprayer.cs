@@ -59,7 +59,7 @@ public partial class LegendaAscendingCustomStrategySprayer : LegendWithPaint
         {
             if (value < legenda.MaxValue)
             {
-                return new Paint(this.paintSize, Colors.Transparent, this.fill);
+                return new Paint(this.paintSize, legenda.Color, this.fill);
             }
         }
 
