@@ -77,6 +77,11 @@ public class RelatoriosTests
         Assert.Equal("", menu.NomeDoTrabalho);
         var mensagem = Assert.Single(ambiente.Mensagens);
         Assert.Contains("SessaoFechada", mensagem);
+
+        // The report shows its messages and stays open.
+        ambiente.Abrir<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>(trabalho.Identidade, out var relatorio);
+        Assert.False(relatorio.IsFaulted);
+        Assert.IsType<ModeloApresentacaoRelatorio>(ambiente.Topo);
     }
 
     [Fact]
@@ -220,9 +225,14 @@ public class RelatoriosTests
 
         var ambiente = new Ambiente();
         var trabalho = ambiente.Armazem.CriarTrabalho("Talhão 7");
+        Sessao(ambiente, trabalho, IdentidadeTipoAplicacao.Pulverizacao, ("AreaPercorridaHectare", 2), ("ProdutoAplicado", 50));
         var tela = ambiente.Abrir<ModeloApresentacaoMapaDoTrabalho, IdentidadeTrabalho, Void>(trabalho.Identidade, out var resultado);
         ambiente.Executar(tela.ComandoVoltar);
         Assert.True(resultado.IsCompleted);
         Assert.Null(ambiente.Topo);
+
+        // Run again, its totals start over.
+        ambiente.Contexto.Executar(() => _ = ambiente.Host.NavigationController.PushAsync(new PresenterBase<ModeloApresentacaoMapaDoTrabalho, IdentidadeTrabalho, Void>(tela), trabalho.Identidade));
+        Assert.Equal((2f, 50f), (tela.AreaPecorrida, tela.ProdutosAplicados));
     }
 }

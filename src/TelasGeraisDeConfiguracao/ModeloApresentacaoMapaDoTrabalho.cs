@@ -321,6 +321,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         protected override async Task OnRunStarting(IdentidadeTrabalho input)
         {
             identidadeTrabalho = input;
+            // Summed anew on every run.
+            AreaPecorrida = ProdutosAplicados = 0;
 
             var consulta = await bus.Send(new ObterSessaoDoDispositivo()).WithSync();
             // If the device session cannot be read, the indicators are not loaded.
@@ -374,8 +376,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private void SomaIndicadoresPulverizacao(IndicadoresPulverizacao indicadoresPulverizacao)
         {
-            // Null indicators count as 0. The totals start from the current property values, so
-            // running this twice on the same instance would double them.
+            // Null indicators count as 0. The totals start from the values OnRunStarting reset.
             AreaPecorrida = AreaPecorrida + (indicadoresPulverizacao.AreaPercorridaHectare ?? 0);
             // Area total is overwritten rather than summed, so the last session in the list sets
             // it. Travelled area and product are accumulated across all sessions.

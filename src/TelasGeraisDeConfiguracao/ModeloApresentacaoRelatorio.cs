@@ -175,8 +175,10 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
         GerarPorcentagem();
 
         // Uses the device session identity stored by the two indicator methods above, so this
-        // query must stay after them. If both of them returned before storing it, the field is
-        // still unset here.
+        // query must stay after them. If both of them returned before storing it, there is no
+        // device to ask and the name is left as it was.
+        if (identidadeSessaoDoDispositivo == null)
+            return;
         Result<Trabalho, AvisosTrabalho> consultaTrabalho = await bus.Send(new ObterTrabalho(identidadeSessaoDoDispositivo.IdentidadeDispositivo, identidadeTrabalho)).WithSync();
 
         // The job name is updated only when the job is found. Otherwise the earlier name is left
