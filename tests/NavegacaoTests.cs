@@ -11,12 +11,17 @@ using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Tran
 using Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.Utils;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.Alarmes;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposAplicacao;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloPulverizacao.TiposControlador;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloVeiculo.Alarmes;
 using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Pulverizacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Veiculo.ModeloAplicacaoControlador.VeiculoGuia;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Mathematics.Model.Dimensions.PlaneAngle;
 using Solribex.Mathematics.Model.Geographic;
@@ -190,5 +195,44 @@ public class NavegacaoTests
         Importar(c, Path.Combine(linhas, "linhas.shp"), Path.Combine(linhas, "linhas.dbf"), c.Navegacao.ComandoCarregarBordaduraImportada);
         Assert.Contains(PulvAplicativo.ArquivoSelecionadoNaoEhPoligono, Assert.Single(c.Ambiente.Mensagens));
         Assert.Equal(4, c.Trabalho.Bordadura!.Value.Length);
+    }
+
+    [Fact]
+    public void J16_Lista_de_alarmes_da_ponte_H_junta_por_hora_e_o_reset_de_um_controlador_guarda_os_do_outro()
+    {
+        var ambiente = new Ambiente();
+        var trabalho = ambiente.Armazem.CriarTrabalho("Talhão 1");
+        ambiente.Armazem.Sessao!.Comando.IdentidadeTrabalho = trabalho.Identidade;
+        var hora = new DateTime(2026, 5, 1, 8, 0, 0);
+        void Registrar(int minuto, IdentidadeAlarme alarme, bool resumido = false)
+            => ambiente.Executar(() => ambiente.Armazem.RegistrarAlarme(trabalho.Identidade, alarme, hora.AddMinutes(minuto), resumido));
+        Registrar(0, FabricaIdentidadeAlarmePulverizacao.FluxoParado);
+        Registrar(1, FabricaIdentidadeAlarmeVeiculo.VelocidadeMaxima);
+        Registrar(2, FabricaIdentidadeAlarmePulverizacao.DoseAltas);
+        Registrar(3, FabricaIdentidadeAlarmePulverizacao.DoseBaixada, true);
+        Registrar(4, FabricaIdentidadeAlarmeVeiculo.DesvioTrajetoria, true);
+
+        var tela = ambiente.Abrir<PonteHVeiculoGuia.ModeloApresentacaoListaDeAlarmes, Void, Void>(default);
+        Assert.Equal(["08:04:00", "08:03:00", "08:02:00", "08:01:00", "08:00:00"], tela.PaginacaoAlarmes.Select(a => a.Time));
+
+        ambiente.Contexto.Executar(tela.ModeloAplicacaoControladorPulverizacaoPonteH.ListaApontamentoAlarmes.Clear);
+        Assert.Equal(["08:04:00", "08:03:00", "08:01:00"], tela.PaginacaoAlarmes.Select(a => a.Time));
+        ambiente.Contexto.Executar(tela.ModeloAplicacaoControladorVeiculoGuia.ListaApontamentoAlarmesResumido.Clear);
+        Assert.Equal(["08:03:00", "08:01:00"], tela.PaginacaoAlarmes.Select(a => a.Time));
+    }
+
+    [Fact]
+    public void J16_Tanque_da_ponte_H_acompanha_o_nivel_abastecido()
+    {
+        var ambiente = new Ambiente();
+        ambiente.Armazem.AplicandoPulverizacao = true;
+        ambiente.Armazem.ControladoresPulverizacao[IdentidadeTipoControladorPulverizacao.PulverizacaoPonteH] = new ParametroTipoAplicacaoPulverizacao { CapacidadeDoTanque = 200 };
+        var tela = ambiente.Abrir<ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia, Void, Void>(default);
+
+        var abastecer = ambiente.Abrir<ModeloApresentacaoConfiguracaoTanque, Tuple<IdentidadeTipoControlador, float>, Void>(
+            Tuple.Create(new IdentidadeTipoControlador(IdentidadeTipoAplicacao.Pulverizacao, (ushort)IdentidadeTipoControladorPulverizacao.PulverizacaoPonteH), 0f));
+        abastecer.LitrosParaAdicionarNoTanque = 50;
+        ambiente.Executar(abastecer.AbastecerTanque);
+        Assert.Equal(25, tela.ProgressBarValue);
     }
 }

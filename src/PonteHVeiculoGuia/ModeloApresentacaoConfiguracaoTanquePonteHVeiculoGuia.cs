@@ -165,6 +165,7 @@ public class ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia : Presentatio
         // Cleared when the run ends so a later run never shows a stale figure before OnRunStarting
         // computes it again.
         this.LitrosRestantesCalculo = null;
+        this.ModeloAplicacaoControladorPulverizacaoPonteH.PropertyChanged -= this.OnIndicadoresPropertyMudou;
 
         return Task.CompletedTask;
     }
@@ -176,6 +177,8 @@ public class ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia : Presentatio
         this.LitrosRestantesCalculo =
             this.ModeloAplicacaoControladorPulverizacaoPonteH.Parametros.CapacidadeDoTanque -
             this.ModeloAplicacaoControladorPulverizacaoPonteH.Indicadores.NivelTanqueAtual;
+        // While the screen runs, a change of the tank level refreshes the bar.
+        this.ModeloAplicacaoControladorPulverizacaoPonteH.PropertyChanged += this.OnIndicadoresPropertyMudou;
 
         return Task.CompletedTask;
     }
@@ -208,10 +211,10 @@ public class ModeloApresentacaoConfiguracaoTanquePonteHVeiculoGuia : Presentatio
     #region EVENTOS
 
     /// <summary>
-    /// async void because it is the command's handler. It pops this screen off the navigation
-    /// stack.
+    /// The command's handler: it pops this screen off the navigation stack, and the command
+    /// receives the task of that pop.
     /// </summary>
-    private async void Voltar()
+    private async Task Voltar()
     {
         await this.navigationController.PopAsync(this).WithSync();
     }

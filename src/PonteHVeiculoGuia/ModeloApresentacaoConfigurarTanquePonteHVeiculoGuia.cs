@@ -94,7 +94,7 @@ public class ModeloApresentacaoConfigurarTanquePonteHVeiculoGuia : PresentationM
     /// <summary>
     /// Back pops this screen without saving, so unsaved edits are not sent to the controller.
     /// </summary>
-    private async void Voltar()
+    private async Task Voltar()
     {
         await this.navigationController.PopAsync(this).WithSync();
     }

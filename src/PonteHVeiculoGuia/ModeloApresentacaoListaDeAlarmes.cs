@@ -198,8 +198,7 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Void, Void
   {
     foreach (var apontamento in ModeloAplicacaoControladorPulverizacaoPonteH.ListaApontamentoAlarmes)
     {
-      // Inserting each item at index 0 reverses source order, so the last recorded alarm comes
-      // first, provided the sources are oldest-first.
+      // Each source is prepended here; the merged list is ordered newest-first at the end.
       listTodasAlarmes.Insert(0, new AlarmData(apontamento.Identidade.IdentidadeAlarme, apontamento.Identidade.DataHora.ToDateTime(), false));
       if (!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
       {
@@ -234,6 +233,9 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Void, Void
         TiposDeAlarme.Add(listTodasAlarmes[0].Name);
       }
     }
+
+    // Orders the four sources together by date and time, newest first, rather than by source.
+    listTodasAlarmes = listTodasAlarmes.OrderByDescending(x => DateTime.ParseExact(x.Date + " " + x.Time, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)).ToList();
   }
 
   /// <summary>
@@ -306,7 +308,7 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Void, Void
     return Task.CompletedTask;
   }
 
-  private async void Voltar() =>
+  private async Task Voltar() =>
     await navigationController.PopAsync(this).WithSync();
 
   private void SortPaginacaoAlarmes()
@@ -354,9 +356,11 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Void, Void
       case NotifyCollectionChangedAction.Move:
         break;
       case NotifyCollectionChangedAction.Reset:
-        // A Reset from either full list clears every non-summarized alarm, including those from
-        // the other controller.
-        listTodasAlarmes.RemoveAll(x => !x.AlarmeResumido);
+        // A Reset from one full list clears that controller's full alarms; those still in the
+        // other controller's full list stay.
+        var outrosAlarmes = (sender == ModeloAplicacaoControladorVeiculoGuia.ListaApontamentoAlarmes ? ModeloAplicacaoControladorPulverizacaoPonteH.ListaApontamentoAlarmes : ModeloAplicacaoControladorVeiculoGuia.ListaApontamentoAlarmes)
+          .Select(a => new AlarmData(a.Identidade.IdentidadeAlarme, a.Identidade.DataHora.ToDateTime(), false)).ToList();
+        listTodasAlarmes.RemoveAll(x => !x.AlarmeResumido && !outrosAlarmes.Contains(x));
         break;
     }
 
@@ -389,8 +393,11 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Void, Void
       case NotifyCollectionChangedAction.Move:
         break;
       case NotifyCollectionChangedAction.Reset:
-        // A Reset from either summarized list clears every summarized alarm from both controllers.
-        listTodasAlarmes.RemoveAll(x => x.AlarmeResumido);
+        // A Reset from one summarized list clears that controller's summarized alarms; those
+        // still in the other controller's summarized list stay.
+        var outrosAlarmes = (sender == ModeloAplicacaoControladorVeiculoGuia.ListaApontamentoAlarmesResumido ? ModeloAplicacaoControladorPulverizacaoPonteH.ListaApontamentoAlarmesResumido : ModeloAplicacaoControladorVeiculoGuia.ListaApontamentoAlarmesResumido)
+          .Select(a => new AlarmData(a.Identidade.IdentidadeAlarme, a.Identidade.DataHora.ToDateTime(), true)).ToList();
+        listTodasAlarmes.RemoveAll(x => x.AlarmeResumido && !outrosAlarmes.Contains(x));
         break;
     }
 

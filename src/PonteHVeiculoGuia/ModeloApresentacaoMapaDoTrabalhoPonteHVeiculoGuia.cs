@@ -72,8 +72,8 @@ public class ModeloApresentacaoMapaDoTrabalhoPonteHVeiculoGuia : PresentationMod
   }
 
   /// <summary>
-  /// async void, so an exception from PopAsync is not returned to the command.
+  /// Returns the pop's task, so the command waits for it and sees an exception from PopAsync.
   /// </summary>
-  private async void Voltar() =>
+  private async Task Voltar() =>
     await navigationController.PopAsync(this).WithSync();
 }

@@ -97,10 +97,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         protected override Task OnRunStarting(Void input) => Task.CompletedTask;
 
         /// <summary>
-        /// This is async void because SynchronizedCommand takes an action; an exception thrown by
-        /// PopAsync is not returned to the caller.
+        /// Returns the pop's task, so SynchronizedCommand waits for it and an exception thrown by
+        /// PopAsync reaches the command.
         /// </summary>
-        private async void Voltar()
+        private async Task Voltar()
         {
             await navigationController.PopAsync(this).WithSync();
         }

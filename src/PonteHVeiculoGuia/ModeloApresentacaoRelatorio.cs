@@ -104,15 +104,20 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             var query = new ObterCliente(ModeloAplicacaoControladorPulverizacaoPonteH.Identidade.IdentidadeDispositivo,
                                              ModeloAplicacaoControladorPulverizacaoPonteH.SessaoDoDispositivo.Configuracao.IdentidadeCliente);
             var queryResult = await Bus.Send(query).WithSync();
-            // On failure the error is dropped and Cliente keeps its previous value, so the screen
-            // can show a stale customer.
+            // On failure Cliente is cleared, so no stale customer stays on screen, and the warning
+            // is shown.
             if (queryResult.TryGetValue(out var value, out var error))
             {
                 Cliente = value;
             }
+            else
+            {
+                Cliente = null;
+                await messageDialog.ShowAsync(error.ToString(), Resources.PulvAplicativo.Erro, EventLevel.Error).WithSync();
+            }
         }
         protected override Task OnRunStarting(Void input) => Task.CompletedTask;
-        private async void Voltar()
+        private async Task Voltar()
         {
             await navigationController.PopAsync(this).WithSync();
         }

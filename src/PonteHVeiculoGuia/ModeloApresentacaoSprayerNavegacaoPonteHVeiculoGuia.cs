@@ -561,7 +561,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         private bool CheckTerminarCurva()
         {
-            if (ModeloAplicacaoControladorVeiculoGuia.Controlador is null) return false;
+            if (ModeloAplicacaoControladorVeiculoGuia.Controlador?.StatusControlador is null) return false;
             Position2D pos = ModeloAplicacaoControladorVeiculoGuia.Controlador.StatusControlador.Posicao;
             UtmZoneRelative posUtm = new UtmZoneRelative(pos);
             var pontoA =
@@ -569,7 +569,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     .PontoA);
             // Point A is converted into a UTM zone built from the current vehicle position, and
             // its distance from that zone's origin is compared with 10 metres. The result is false
-            // whenever the guide controller is missing.
+            // whenever the guide controller or its status is missing.
             return pontoA.ToMetrePoint().Distance(Point2D.Zero) > 10;
         }
 
@@ -630,7 +630,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// <summary>
         /// Comando onClick para carregar o arquivo shp.
         /// </summary>
-        private async void FuncaoCarregarShp()
+        private async Task FuncaoCarregarShp()
         {
             // Import stays disabled from the start of every pick until a matching pair is
             // confirmed again.
@@ -649,6 +649,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
             foreach (KeyValuePair<string, Stream> keyValuePair in file)
             {
+                shpFile?.Item2.Dispose();
                 shpFile = new Tuple<string, Stream>(keyValuePair.Key, keyValuePair.Value);
                 break;
             }
@@ -668,7 +669,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// <summary>
         /// Comando onClick para carregar o arquivo dbf.
         /// </summary>
-        private async void FuncaoCarregarDbf()
+        private async Task FuncaoCarregarDbf()
         {
             // This mirrors the .shp picker, using the dbf filter.
             CarregarShapeImportadoBoolean = false;
@@ -682,6 +683,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
             foreach (KeyValuePair<string, Stream> keyValuePair in file)
             {
+                dbfFile?.Item2.Dispose();
                 dbfFile = new Tuple<string, Stream>(keyValuePair.Key, keyValuePair.Value);
                 break;
             }
@@ -762,8 +764,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     PulvAplicativo.Erro, EventLevel.Error);
             }
 
-            // Both selections are cleared whether the import succeeded or failed, so the user must
-            // pick the .shp and .dbf again before another import.
+            // Both selections are closed and cleared whether the import succeeded or failed, so the
+            // user must pick the .shp and .dbf again before another import.
+            shpFile.Item2.Dispose();
+            dbfFile.Item2.Dispose();
             shpFile = null;
             dbfFile = null;
             NomeShpFile = string.Empty;
@@ -805,8 +809,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     PulvAplicativo.Erro, EventLevel.Error);
             }
 
-            // As with the boundary, both selections and the shown names are cleared after every
-            // attempt.
+            // As with the boundary, both selections are closed and they and the shown names cleared
+            // after every attempt.
+            shpFile.Item2.Dispose();
+            dbfFile.Item2.Dispose();
             shpFile = null;
             dbfFile = null;
             NomeShpFile = string.Empty;

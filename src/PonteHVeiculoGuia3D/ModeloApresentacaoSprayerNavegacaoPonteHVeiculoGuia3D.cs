@@ -734,7 +734,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// Picks the .shp half of an import pair. The ready flag is cleared first, so the import
         /// buttons stay off while a new pair is being chosen.
         /// </summary>
-        private async void FuncaoCarregarShp()
+        private async Task FuncaoCarregarShp()
         {
             CarregarShapeImportadoBoolean = false;
             string filter = "shp";
@@ -751,6 +751,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // selection stays in place.
             foreach (KeyValuePair<string, Stream> keyValuePair in file)
             {
+                shpFile?.Item2.Dispose();
                 shpFile = new(keyValuePair.Key, keyValuePair.Value);
                 break;
             }
@@ -769,7 +770,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// <summary>
         /// Picks the .dbf half of the import pair. It works the same way as FuncaoCarregarShp.
         /// </summary>
-        private async void FuncaoCarregarDbf()
+        private async Task FuncaoCarregarDbf()
         {
             CarregarShapeImportadoBoolean = false;
             string filter = "dbf";
@@ -782,6 +783,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
             foreach (KeyValuePair<string, Stream> keyValuePair in file)
             {
+                dbfFile?.Item2.Dispose();
                 dbfFile = new(keyValuePair.Key, keyValuePair.Value);
                 break;
             }
@@ -865,8 +867,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 _ = messageDialog.ShowAsync(PulvAplicativo.ArquivoSelecionadoNaoEhPoligono, PulvAplicativo.Erro, EventLevel.Critical);
             }
 
-            // The selection and the shown names are cleared after every parse, whether or not it
-            // succeeded, so the next import needs both files picked again.
+            // The selection is closed and, with the shown names, cleared after every parse, whether
+            // or not it succeeded, so the next import needs both files picked again.
+            shpFile.Item2.Dispose();
+            dbfFile.Item2.Dispose();
             shpFile = null;
             dbfFile = null;
 
@@ -913,6 +917,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 _ = messageDialog.ShowAsync(PulvAplicativo.ArquivoSelecionadoNaoSaoLinhas, PulvAplicativo.Erro, EventLevel.Critical);
             }
 
+            shpFile.Item2.Dispose();
+            dbfFile.Item2.Dispose();
             shpFile = null;
             dbfFile = null;
 

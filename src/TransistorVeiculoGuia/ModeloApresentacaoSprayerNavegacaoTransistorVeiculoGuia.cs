@@ -492,9 +492,9 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 
 	private bool CheckTerminarCurva()
 	{
-		// With no vehicle controller nothing can be measured, so the curve is treated as not ready
-		// to finish.
-		if (ModeloAplicacaoControladorVeiculoGuia.Controlador == null) return false;
+		// With no vehicle controller or status nothing can be measured, so the curve is treated as
+		// not ready to finish.
+		if (ModeloAplicacaoControladorVeiculoGuia.Controlador?.StatusControlador == null) return false;
 
 		// The UTM frame is centred on the vehicle's current position, so converting point A gives
 		// its offset from the vehicle and its distance from Point2D.Zero is the vehicle-to-A
@@ -561,7 +561,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 		}
 	}
 
-	private async void FuncaoCarregarShp()
+	private async Task FuncaoCarregarShp()
 	{
 		// Loading is switched off before the picker opens, so a failed or mismatched pick never
 		// leaves the import buttons enabled for an older pair.
@@ -578,6 +578,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 		// shpFile stays and its name is shown again.
 		foreach (var item in file)
 		{
+			shpFile?.Item2.Dispose();
 			shpFile = new Tuple<string,Stream>(item.Key, item.Value);
 			break;
 		}
@@ -592,7 +593,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 			CheckIfFileCanBeLoaded();
 		}
 	}
-	private async void FuncaoCarregarDbf()
+	private async Task FuncaoCarregarDbf()
 	{
 		CarregarShapeImportadoBoolean = false;
 		string extension = "dbf";
@@ -603,6 +604,7 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 		var file = await openFileDialog.OpenAsync(false,	[extension]);
 		foreach (var item in file)
 		{
+			dbfFile?.Item2.Dispose();
 			dbfFile = new Tuple<string,Stream>(item.Key, item.Value);
 			break;
 		}
@@ -687,8 +689,10 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 				PulvAplicativo.ArquivoSelecionadoNaoEhPoligono,
 				PulvAplicativo.Erro);
 		}
-		// Both streams and names are cleared on success and on error alike, so every import needs
-		// a fresh pair of picks.
+		// Both streams are closed, and they and the names cleared, on success and on error alike,
+		// so every import needs a fresh pair of picks.
+		shpFile.Item2.Dispose();
+		dbfFile.Item2.Dispose();
 		shpFile = null;
 		dbfFile = null;
 		NomeShpFile = string.Empty;
@@ -741,6 +745,8 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 				PulvAplicativo.Erro);
 		}
 
+		shpFile.Item2.Dispose();
+		dbfFile.Item2.Dispose();
 		shpFile = null;
 		dbfFile = null;
 		NomeShpFile = string.Empty;

@@ -307,14 +307,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 				return;
 			}
 
-			// The sprayer's section widths are handed to the vehicle controller so that both
-			// describe the same section layout. For example, four 3 m sprayer sections give the
-			// vehicle four 3 m sections.
+			// The sprayer's section widths are handed to the vehicle controller, only when they
+			// differ, so that both describe the same section layout. For example, four 3 m sprayer
+			// sections give the vehicle four 3 m sections.
 			var listLarguraPulv = dispositivoControlandoPulv.Secoes!.Select(x => x.Largura)
 				.ToArray();
 			var listLarguraVeiculo =
 				dispositivoControlandoVeiculo.Secoes!.Select(x => x.Largura).ToArray();
-			if (listLarguraPulv != listLarguraVeiculo)
+			if (!listLarguraPulv.SequenceEqual(listLarguraVeiculo))
 			{
 				var consulta3 = await RepositorioDispositivoControlandoVeiculo
 						.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -454,7 +454,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 		}
 
 		/// <summary>
-		/// This is evaluated on every read, and it is false while no guidance controller exists.
+		/// This is evaluated on every read, and it is false while no guidance controller or status
+		/// exists.
 		/// </summary>
 		public bool CheckIfTerminarCurva => CheckTerminarCurva();
 
@@ -509,7 +510,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			}
 		}
 
-		private async void FuncaoCarregarShp()
+		private async System.Threading.Tasks.Task FuncaoCarregarShp()
 		{
 			// The flag is cleared first, so the import actions stay off until the new pair passes
 			// the name check.
@@ -528,6 +529,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			// chosen file and its name in place.
 			foreach (var keyValuePair in file)
 			{
+				shpFile?.Item2.Dispose();
 				shpFile = new Tuple<string, System.IO.Stream>(keyValuePair.Key, keyValuePair.Value);
 				break;
 			}
@@ -543,7 +545,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			}
 		}
 
-		private async void FuncaoCarregarDbf()
+		private async System.Threading.Tasks.Task FuncaoCarregarDbf()
 		{
 			CarregarShapeImportadoBoolean = false;
 			var filter = "dbf";
@@ -556,6 +558,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			var file = await openFileDialog.OpenAsync(false, new[] { filter }).WithSync();
 			foreach (var keyValuePair in file)
 			{
+				dbfFile?.Item2.Dispose();
 				dbfFile = new Tuple<string, System.IO.Stream>(keyValuePair.Key, keyValuePair.Value);
 				break;
 			}
@@ -632,8 +635,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 					PulvAplicativo.ArquivoSelecionadoNaoEhPoligono,
 					PulvAplicativo.Erro);
 			}
-			// The streams and names are cleared after every attempt, whether it succeeded or not,
-			// so another import needs a freshly picked pair.
+			// The streams are closed and, with the names, cleared after every attempt, whether it
+			// succeeded or not, so another import needs a freshly picked pair.
+			shpFile.Item2.Dispose();
+			dbfFile.Item2.Dispose();
 			shpFile = null;
 			dbfFile = null;
 			NomeShpFile = string.Empty;
@@ -678,6 +683,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			}
 			// As with the boundary import, the selection is always cleared, so a failed file
 			// cannot be retried without picking it again.
+			shpFile.Item2.Dispose();
+			dbfFile.Item2.Dispose();
 			shpFile = null;
 			dbfFile = null;
 			NomeShpFile = string.Empty;
@@ -745,7 +752,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
 		private bool CheckTerminarCurva()
 		{
-			if (ModeloAplicacaoControladorVeiculoGuia.Controlador is null)
+			if (ModeloAplicacaoControladorVeiculoGuia.Controlador?.StatusControlador is null)
 			{
 				return false;
 			}

@@ -67,6 +67,7 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao
             Nome = nome;
             ComandoAlterarStatus = new SynchronizedCommand(() => DefinirStatus(!(Controlador?.StatusControlador.Status ?? false)));
             ComandoAlterarCorteSecao = new SynchronizedCommand(() => DefinirCorteSecao(!(Controlador?.StatusControlador.CorteSecao ?? false)));
+            armazem.NivelTanqueAlterado += () => PropertyChanged?.Invoke(this, new("Indicadores"));
         }
 
         protected Armazem Armazem { get; }

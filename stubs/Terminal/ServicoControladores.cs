@@ -27,6 +27,9 @@ namespace Solribex.Terminal
 
         /// <summary>Litres in the tank, by spraying controller type.</summary>
         public Dictionary<IdentidadeTipoControladorPulverizacao, float> NivelTanque { get; } = [];
+
+        /// <summary>Called after each change of the tank level.</summary>
+        public Action? NivelTanqueAlterado { get; set; }
     }
 
     public class ServicoControladores : IServicoTerminal
@@ -64,6 +67,7 @@ namespace Solribex.Terminal
             host.Bus.Handle<ComandoAbastecerTanque, AvisosControlador>(m =>
             {
                 armazem.NivelTanque[(IdentidadeTipoControladorPulverizacao)m.IdentidadeDispositivoControlando.IdentidadeTipoControlador.Valor] = m.Litros;
+                armazem.NivelTanqueAlterado?.Invoke();
                 return AvisosControlador.Sucesso;
             });
         }

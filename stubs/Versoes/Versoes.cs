@@ -79,8 +79,11 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
 
 namespace Solribex.Maquina.Controladores.ModeloAplicacao
 {
-    public abstract partial class ModeloAplicacaoControladorBase
+    public abstract partial class ModeloAplicacaoControladorBase : System.ComponentModel.INotifyPropertyChanged
     {
+        /// <summary>Raised with Indicadores when the tank level changes.</summary>
+        public event System.ComponentModel.PropertyChangedEventHandler? PropertyChanged;
+
         /// <summary>The alarms of this controller's application in the session's job: those stored, then each one recorded.</summary>
         public ObservableCollection<ApontamentoAlarme> ListaApontamentoAlarmes => field ??= Acompanhar(Armazem.Alarmes, a => a.Identidade.IdentidadeTrabalhoPorAplicacao,
             (b, add) => [b.RegisterEventHandler<ApontamentoAlarmeAlterada<SensoresPulverizacao>>((e, _) => add(e.ApontamentoAlarme)),
