@@ -56,71 +56,71 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             };
         }
 
-        private ICommand _simpleCommand;
+        private ICommand _comandoVoltar;
         /// <summary>
         /// Every command property raises a change notification only when the new value differs from
         /// the current one; assigning the same instance again is silent.
         /// </summary>
         public ICommand ComandoVoltar
         {
-            get => _simpleCommand;
+            get => _comandoVoltar;
             set
             {
-                if (object.Equals(_simpleCommand, value)) return;
+                if (object.Equals(_comandoVoltar, value)) return;
 
-                _simpleCommand = value;
+                _comandoVoltar = value;
                 OnPropertyChanged();
             }
         }
 
-        private ICommand _secondCommand;
+        private ICommand _comandoConfigDose;
         public ICommand ComandoConfigDose
         {
-            get => _secondCommand;
+            get => _comandoConfigDose;
             set
             {
-                if (object.Equals(_secondCommand, value)) return;
+                if (object.Equals(_comandoConfigDose, value)) return;
 
-                _secondCommand = value;
+                _comandoConfigDose = value;
                 OnPropertyChanged();
             }
         }
 
-        private ICommand _terceirecondCommand;
+        private ICommand _comandoConfigTanque;
         public ICommand ComandoConfigTanque
         {
-            get => _terceirecondCommand;
+            get => _comandoConfigTanque;
             set
             {
-                if (object.Equals(_terceirecondCommand, value)) return;
+                if (object.Equals(_comandoConfigTanque, value)) return;
 
-                _terceirecondCommand = value;
+                _comandoConfigTanque = value;
                 OnPropertyChanged();
             }
         }
 
-        private ICommand _quartoCommand;
+        private ICommand _comandoTesteCalibracao;
         public ICommand ComandoTesteCalibracao
         {
-            get => _quartoCommand;
+            get => _comandoTesteCalibracao;
             set
             {
-                if (object.Equals(_quartoCommand, value)) return;
+                if (object.Equals(_comandoTesteCalibracao, value)) return;
 
-                _quartoCommand = value;
+                _comandoTesteCalibracao = value;
                 OnPropertyChanged();
             }
         }
 
-        private ICommand _quintoCommand;
+        private ICommand _comandoSimularTrabalho;
         public ICommand ComandoSimularTrabalho
         {
-            get => _quintoCommand;
+            get => _comandoSimularTrabalho;
             set
             {
-                if (object.Equals(_quintoCommand, value)) return;
+                if (object.Equals(_comandoSimularTrabalho, value)) return;
 
-                _quintoCommand = value;
+                _comandoSimularTrabalho = value;
                 OnPropertyChanged();
             }
         }
@@ -183,28 +183,28 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             await navigationController.PushAsync(fabricaApresentacaoInformacaoDoSistema.Create()).WithSync();
         }
 
-        private ICommand _sextoCommand;
+        private ICommand _comandoListaDeAlarmes;
         public ICommand ComandoListaDeAlarmes
         {
-            get => _sextoCommand;
+            get => _comandoListaDeAlarmes;
             set
             {
-                if (object.Equals(_sextoCommand, value)) return;
+                if (object.Equals(_comandoListaDeAlarmes, value)) return;
 
-                _sextoCommand = value;
+                _comandoListaDeAlarmes = value;
                 OnPropertyChanged();
             }
         }
 
-        private ICommand _septimoCommand;
+        private ICommand _comandoInformacaoSistema;
         public ICommand ComandoInformacaoSistema
         {
-            get => _septimoCommand;
+            get => _comandoInformacaoSistema;
             set
             {
-                if (object.Equals(_septimoCommand, value)) return;
+                if (object.Equals(_comandoInformacaoSistema, value)) return;
 
-                _septimoCommand = value;
+                _comandoInformacaoSistema = value;
                 OnPropertyChanged();
             }
         }
