@@ -34,9 +34,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private ICommand comandoVoltar;
         private ICommand showPopupSalvar;
         private float capacidadeDoTanque;
-        private float porcentagemNivelDoTanqueAlarme;
+        private float litrosNivelAlarme;
         private float capacidadeDoTanqueAtual;
-        private float porcentagemNivelDoTanqueAlarmeAtual;
+        private float litrosNivelAlarmeAtual;
 
         public ModeloApresentacaoConfiguracaoCapacidadeTanque(Bus bus, MessageDialog messageDialog,
             NavigationController navigationController)
@@ -102,16 +102,15 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         }
 
         /// <summary>
-        /// This value is in litres, even though its backing field is named as a percentage. The
-        /// conversion to a percentage happens only on save.
+        /// This value is in litres. The conversion to a percentage happens only on save.
         /// </summary>
         public float LitrosNivelAlarme
         {
-            get => porcentagemNivelDoTanqueAlarme;
+            get => litrosNivelAlarme;
             set
             {
-                if (porcentagemNivelDoTanqueAlarme == value) return;
-                porcentagemNivelDoTanqueAlarme = value;
+                if (litrosNivelAlarme == value) return;
+                litrosNivelAlarme = value;
                 OnPropertyChanged(nameof(LitrosNivelAlarme));
             }
         }
@@ -129,11 +128,11 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         public float LitrosNivelAlarmeAtual
         {
-            get => porcentagemNivelDoTanqueAlarmeAtual;
+            get => litrosNivelAlarmeAtual;
             set
             {
-                if (porcentagemNivelDoTanqueAlarmeAtual == value) return;
-                porcentagemNivelDoTanqueAlarmeAtual = value;
+                if (litrosNivelAlarmeAtual == value) return;
+                litrosNivelAlarmeAtual = value;
                 OnPropertyChanged(nameof(LitrosNivelAlarmeAtual));
             }
         }
@@ -185,11 +184,11 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             dispositivoControlando.Parametros.CapacidadeDoTanque = CapacidadeDoTanque;
             // The alarm is capped at 95% of the capacity being saved. With 2000 L capacity, a 1950
             // L alarm becomes 1900 L; a 500 L alarm is kept as it is.
-            var litrosNivelAlarme = LitrosNivelAlarme < 0.95f * CapacidadeDoTanque ? LitrosNivelAlarme : 0.95f * CapacidadeDoTanque;
+            var litrosNivelAlarmeLimitado = LitrosNivelAlarme < 0.95f * CapacidadeDoTanque ? LitrosNivelAlarme : 0.95f * CapacidadeDoTanque;
             // The device stores the alarm as a percentage of capacity, not in litres. For example,
             // 1900 L of 2000 L is stored as 95, and 500 L of 2000 L as 25. An empty capacity
             // stores 0.
-            dispositivoControlando.Parametros.PorcentagemNivelDoTanqueAlarme = CapacidadeDoTanque == 0 ? 0 : 100f * litrosNivelAlarme / CapacidadeDoTanque;
+            dispositivoControlando.Parametros.PorcentagemNivelDoTanqueAlarme = CapacidadeDoTanque == 0 ? 0 : 100f * litrosNivelAlarmeLimitado / CapacidadeDoTanque;
 
             var resposta =
                 await RepositorioDispositivoControlandoPulverizacao.Alterar(bus,
@@ -203,7 +202,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             {
                 CapacidadeDoTanqueAtual = CapacidadeDoTanque;
                 // This copies the value as stored, with the 95% cap applied.
-                LitrosNivelAlarmeAtual = litrosNivelAlarme;
+                LitrosNivelAlarmeAtual = litrosNivelAlarmeLimitado;
                 ShowPopupSalvar.Execute(null);
             }
         }

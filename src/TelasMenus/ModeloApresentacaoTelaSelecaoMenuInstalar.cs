@@ -19,10 +19,10 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
     private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuDados, Void, Void>> fabricaApresentacaoTelaSelecaoDados;
     private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuManutencao, IdentidadeTipoControlador, Void>> fabricaApresentacaoTelaSelecaoManutencao;
     private ICommand _comandoVoltar;
-    private ICommand _btnOpcaoTaxaFixa;
-    private ICommand _btnOpcaoAutomatico;
+    private ICommand _btnOpcaoInstalacao;
+    private ICommand _btnOpcaoOperacao;
     private ICommand _btnOpcaoManutencao;
-    private ICommand _btnOpcaoPersonalizado;
+    private ICommand _btnOpcaoDados;
 
     /// <summary>
     /// These defaults hold until OnRunStarting runs, so the buttons never see a null array.
@@ -52,18 +52,13 @@ public class ModeloApresentacaoTelaSelecaoMenuInstalar : PresentationModelBase<T
 
     public ICommand ComandoVoltar { get => _comandoVoltar; set { if (Equals(_comandoVoltar, value)) { return; } _comandoVoltar = value; OnPropertyChanged(); } }
 
-    /// <summary>
-    /// Property names and backing fields do not match: BtnOpcaoInstalacao is stored in
-    /// _btnOpcaoTaxaFixa, BtnOpcaoOperacao in _btnOpcaoAutomatico and BtnOpcaoDados in
-    /// _btnOpcaoPersonalizado.
-    /// </summary>
-    public ICommand BtnOpcaoInstalacao { get => _btnOpcaoTaxaFixa; set { if (Equals(_btnOpcaoTaxaFixa, value)) { return; } _btnOpcaoTaxaFixa = value; OnPropertyChanged(); } }
+    public ICommand BtnOpcaoInstalacao { get => _btnOpcaoInstalacao; set { if (Equals(_btnOpcaoInstalacao, value)) { return; } _btnOpcaoInstalacao = value; OnPropertyChanged(); } }
 
-    public ICommand BtnOpcaoOperacao { get => _btnOpcaoAutomatico; set { if (Equals(_btnOpcaoAutomatico, value)) { return; } _btnOpcaoAutomatico = value; OnPropertyChanged(); } }
+    public ICommand BtnOpcaoOperacao { get => _btnOpcaoOperacao; set { if (Equals(_btnOpcaoOperacao, value)) { return; } _btnOpcaoOperacao = value; OnPropertyChanged(); } }
 
     public ICommand BtnOpcaoManutencao { get => _btnOpcaoManutencao; set { if (Equals(_btnOpcaoManutencao, value)) { return; } _btnOpcaoManutencao = value; OnPropertyChanged(); } }
 
-    public ICommand BtnOpcaoDados { get => _btnOpcaoPersonalizado; set { if (Equals(_btnOpcaoPersonalizado, value)) { return; } _btnOpcaoPersonalizado = value; OnPropertyChanged(); } }
+    public ICommand BtnOpcaoDados { get => _btnOpcaoDados; set { if (Equals(_btnOpcaoDados, value)) { return; } _btnOpcaoDados = value; OnPropertyChanged(); } }
 
     /// <summary>
     /// Item2 replaces the empty default as it stands; a null Item2 would reach the submenus and the
