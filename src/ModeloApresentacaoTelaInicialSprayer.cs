@@ -46,7 +46,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         /// <param name="fabricaApresentacaoOpcoesSeletorSprayer"></param>
         /// <param name="fabricaApresentacaoTelaSelecaoMenuRelatorio"></param>
         /// <param name="fabricaApresentacaoConfiguracaoAplicativo">O fabrica de aplicativo sprayer.</param>
-        /// <param name="fabricaApresentacaoTelaSelecaoInstalarSprayer"></param>
+        /// <param name="fabricaApresentacaoTelaSelecaoMenuConfiguracao"></param>
         public ModeloApresentacaoTelaInicialSprayer(
             Bus bus,
             SynchronizationContext synchronizationContext,
@@ -55,7 +55,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
             Factory<PresenterBase<ModeloApresentacaoOpcoesSeletorSprayer, Void, Void>> fabricaApresentacaoOpcoesSeletorSprayer,
             Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuRelatorio, Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados.IdentidadeTrabalho, Void>> fabricaApresentacaoTelaSelecaoMenuRelatorio,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoAplicativoSprayer, Void, Void>> fabricaApresentacaoConfiguracaoAplicativo,
-            Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer, Void>> fabricaApresentacaoTelaSelecaoInstalarSprayer
+            Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer, Void>> fabricaApresentacaoTelaSelecaoMenuConfiguracao
             )
         {
             this.bus = bus;
@@ -63,7 +63,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
             this.navigationController = navigationController;
             this.fabricaTelaGerenciarTrabalho = fabricaTelaGerenciarTrabalho;
             this.fabricaApresentacaoOpcoesSeletorSprayer = fabricaApresentacaoOpcoesSeletorSprayer;
-            this.fabricaApresentacaoTelaSelecaoInstalarSprayer = fabricaApresentacaoTelaSelecaoInstalarSprayer;
+            this.fabricaApresentacaoTelaSelecaoMenuConfiguracao = fabricaApresentacaoTelaSelecaoMenuConfiguracao;
             this.fabricaApresentacaoTelaSelecaoMenuRelatorio = fabricaApresentacaoTelaSelecaoMenuRelatorio;
             this.fabricaApresentacaoConfiguracaoAplicativo = fabricaApresentacaoConfiguracaoAplicativo;
 
@@ -121,7 +121,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         private readonly Factory<PresenterBase<ModeloApresentacaoOpcoesSeletorSprayer, Void, Void>> fabricaApresentacaoOpcoesSeletorSprayer;
         private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuRelatorio, IdentidadeTrabalho, Void>> fabricaApresentacaoTelaSelecaoMenuRelatorio;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoAplicativoSprayer, Void, Void>> fabricaApresentacaoConfiguracaoAplicativo;
-        private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer, Void>> fabricaApresentacaoTelaSelecaoInstalarSprayer;
+        private readonly Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer, Void>> fabricaApresentacaoTelaSelecaoMenuConfiguracao;
         private IdentidadeSessaoDoDispositivo? identidadeSessaoDoDispositivo;
         private IdentidadeTrabalho? idTrabalho;
         private NumeroSerieDoDispositivo? numeroSerieDoDispositivo;
@@ -607,26 +607,26 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
             string infoBruta = attribute?.InformationalVersion ?? "0.0.0";
             // Text after '+' is dropped before splitting into segments.
             string infoSemPrerelease = infoBruta.Split('+')[0];
-            string[] ultimoElemento = infoSemPrerelease.Split('.');
+            string[] segmentos = infoSemPrerelease.Split('.');
             StringBuilder strBuilder = new StringBuilder();
 
             // Copies every segment except the last, each followed by a dot.
-            for (int i = 0; i < ultimoElemento.Length - 1; i++)
+            for (int i = 0; i < segmentos.Length - 1; i++)
             {
-                strBuilder.Append(ultimoElemento[i]);
+                strBuilder.Append(segmentos[i]);
                 strBuilder.Append('.');
             }
 
             // The last dot-separated segment is shown one lower than the assembly's informational
             // version. For example, "2.5.8+abc" is cut to "2.5.8" and shown as "2.5.7". A last
             // segment that is not a plain integer, such as "8-beta", is shown unchanged.
-            if (int.TryParse(ultimoElemento[ultimoElemento.Length - 1], out int numeroVersao))
+            if (int.TryParse(segmentos[segmentos.Length - 1], out int numeroVersao))
             {
                 strBuilder.Append(numeroVersao - 1);
             }
             else
             {
-                strBuilder.Append(ultimoElemento[ultimoElemento.Length - 1]);
+                strBuilder.Append(segmentos[segmentos.Length - 1]);
             }
 
             // Set once. The version does not change while the screen is alive.
@@ -651,7 +651,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         {
             // Passes the cached controller type. Its value depends on whether
             // ObterNomeDoAplicativo has already resolved it.
-            await navigationController.PushAsync<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer>(fabricaApresentacaoTelaSelecaoInstalarSprayer.Create(), identidadeConfiguracaoPadrao).WithSync();
+            await navigationController.PushAsync<ModeloApresentacaoTelaSelecaoMenuConfiguracao, IdentidadeConfiguracaoAplicativoSprayer>(fabricaApresentacaoTelaSelecaoMenuConfiguracao.Create(), identidadeConfiguracaoPadrao).WithSync();
         }
 
         /// <summary>

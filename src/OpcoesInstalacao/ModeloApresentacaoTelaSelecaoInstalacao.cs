@@ -23,7 +23,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private readonly NavigationController navigationController;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoVeiculoVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoVeiculoVeiculo;
         private readonly Factory<PresenterBase<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps, Void, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps;
-        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoSistemaConfiguracaoValvula;
+        private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoDoOperador;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoSecao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoSecao;
         private readonly Factory<PresenterBase<ModeloApresentacaoConfigurarTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfigurarTanque;
@@ -39,7 +39,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         public ModeloApresentacaoTelaSelecaoInstalacao(NavigationController navigationController, Factory<PresenterBase<ModeloApresentacaoConfiguracaoVeiculoVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoVeiculoVeiculo,
             Factory<PresenterBase<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps, Void, Void>> fabricaApresentacaoTelaSelecaoConfiguracaoGps,
-            Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoSistemaConfiguracaoValvula,
+            Factory<PresenterBase<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoDoOperador,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo, Void, Void>> fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo,
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoSecao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoConfiguracaoSecao,
             Factory<PresenterBase<ModeloApresentacaoConfigurarTanquePonteHVeiculoGuia, Void, Void>> fabricaApresentacaoConfigurarTanque)
@@ -47,7 +47,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             this.navigationController = navigationController;
             this.fabricaApresentacaoConfiguracaoVeiculoVeiculo = fabricaApresentacaoConfiguracaoVeiculoVeiculo;
             this.fabricaApresentacaoTelaSelecaoConfiguracaoGps = fabricaApresentacaoTelaSelecaoConfiguracaoGps;
-            this.fabricaApresentacaoSistemaConfiguracaoValvula = fabricaApresentacaoSistemaConfiguracaoValvula;
+            this.fabricaApresentacaoConfiguracaoDoOperador = fabricaApresentacaoConfiguracaoDoOperador;
             this.fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo = fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo;
             this.fabricaApresentacaoConfiguracaoSecao = fabricaApresentacaoConfiguracaoSecao;
             this.fabricaApresentacaoConfigurarTanque = fabricaApresentacaoConfigurarTanque;
@@ -183,10 +183,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private async void FuncaoBtnConfigGps() => await navigationController.PushAsync<TelasMenus.ModeloApresentacaoTelaSelecaoMenuGps>(fabricaApresentacaoTelaSelecaoConfiguracaoGps.Create()).WithSync();
 
         /// <summary>
-        /// Named for valve setup but opens the operator page, handing it the spraying controller
-        /// type.
+        /// Opens the operator page, handing it the spraying controller type.
         /// </summary>
-        private async void FuncaoBtnConfigAplicativo() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador>(fabricaApresentacaoSistemaConfiguracaoValvula.Create(), identidadesTiposControlador.First(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao)).WithSync();
+        private async void FuncaoBtnConfigAplicativo() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoDoOperador, IdentidadeTipoControlador>(fabricaApresentacaoConfiguracaoDoOperador.Create(), identidadesTiposControlador.First(x => x.IdentidadeTipoAplicacao == Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao)).WithSync();
 
         private async void FuncaoBtnConfigBarraDeLuz() => await navigationController.PushAsync<ModeloApresentacaoConfiguracaoBarraDeLuzVeiculo>(fabricaApresentacaoConfiguracaoBarraDeLuzVeiculo.Create()).WithSync();
 

@@ -270,21 +270,21 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         // are therefore only in the list if they were already returned by the queries.
         LoadPagedItems();
 
-        var identidade = new DisposableContainer();
+        var registros = new DisposableContainer();
         
-        identidade.Add(
+        registros.Add(
             bus.RegisterEventHandler<ApontamentoAlarmeAlterada<SensoresPulverizacao>>(
                 FuncaoEventoApontamentoAlarmeAlterada));
         
-        identidade.Add(
+        registros.Add(
             bus.RegisterEventHandler<ApontamentoAlarmeResumidoAlterada<SensoresPulverizacao>>(
                 FuncaoEventoApontamentoAlarmeResumidoAlterada));
         
-        identidade.Add(
+        registros.Add(
             bus.RegisterEventHandler<ApontamentoAlarmeAlterada<SensoresVeiculo>>(
                 FuncaoEventoApontamentoAlarmeVeiculoAlterada));
         
-        identidade.Add(
+        registros.Add(
             bus.RegisterEventHandler<ApontamentoAlarmeResumidoAlterada<SensoresVeiculo>>(
                 FuncaoEventoApontamentoAlarmeResumidoVeiculoAlterada));
         
@@ -292,16 +292,16 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         // repeated run replaces the handlers rather than stacking them.
         disposable?.Dispose();
 
-        disposable = identidade;
+        disposable = registros;
     }
 
-    private async Task ObterAlarmes(IdentidadeDispositivo identidadeDispositivo, IdentidadeTrabalho identidadeTrabalho, IdentidadeTipoAplicacao[] identidadeTipoAplicacaoSprayer)
+    private async Task ObterAlarmes(IdentidadeDispositivo identidadeDispositivo, IdentidadeTrabalho identidadeTrabalho, IdentidadeTipoAplicacao[] identidadesTipoAplicacao)
     {
         // The list is cleared once before both application types are queried, so spraying and
         // vehicle alarms end up in one list.
         listTodasAlarmes.Clear();
         
-        foreach (var identidadeTipoAplicacao in identidadeTipoAplicacaoSprayer)
+        foreach (var identidadeTipoAplicacao in identidadesTipoAplicacao)
         {
             var comandoObterTodosAlarmes = new ObterTodasApontamentosAlarmePorTrabalhoPorAplicacao(
                 identidadeDispositivo,

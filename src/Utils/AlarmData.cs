@@ -19,10 +19,10 @@ public readonly struct AlarmData : IEquatable<AlarmData>
         this.Prioridade = string.Empty;
         this.AlarmeResumido = false;
 
-        this.IdentificarAlarme(identidadeAlarme, out string name, out string aplicacao);
+        this.IdentificarAlarme(identidadeAlarme, out string name, out string prioridade);
 
         this.Name = name;
-        this.Prioridade = aplicacao;
+        this.Prioridade = prioridade;
         // The date is always day/month/year with zero padding, whatever the culture; day 5 of
         // month 3 begins "05/03/".
         this.Date = $"{date.Day:00}/{date.Month:00}/{date.Year:0000}";
