@@ -87,16 +87,16 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
         public bool BoolAlertar
         {
-            get => bool_Alertar;
+            get => boolAlertar;
             private set
             {
-                if (bool_Alertar == value) return;
-                bool_Alertar = value;
+                if (boolAlertar == value) return;
+                boolAlertar = value;
                 
                 OnPropertyChanged(nameof(BoolAlertar));
             }
         }
-        private bool bool_Alertar;
+        private bool boolAlertar;
 
         public float LitrosAtualNoTanque
         {
@@ -154,12 +154,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // level is set before the session lookup, so it is shown even if loading later fails.
             this.identidadeTipoControlador = input.Item1;
             this.LitrosAtualNoTanque = input.Item2;
-            var resultadoResultSessaoDispositivo = await bus.Send(new ObterSessaoDoDispositivo())
+            var resultSessaoDispositivo = await bus.Send(new ObterSessaoDoDispositivo())
                     .WithSync();
 
             // Without a device session, the screen cannot address the controller. The user is
             // told, and the screen is popped before anything else is loaded.
-            if (!resultadoResultSessaoDispositivo.TryGetValue(out sessaoDispositivo, out _))
+            if (!resultSessaoDispositivo.TryGetValue(out sessaoDispositivo, out _))
             {
                 await this.messageDialog.ShowAsync(PulvAplicativo.ModeloConfiguracaoTanqueErroObtendoSessaoDispositivo)
                     .WithSync();

@@ -351,14 +351,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                  tamanhoPagina: 100,
                  mostrarApenasPorIndice: false);
 
-            var consulta2 = await bus.Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao).WithSync();
+            var consulta = await bus.Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao).WithSync();
 
             // When the session query fails, only the dialog is shown, and the totals stay at their
             // previous values.
-            if (!consulta2.TryGetValue(out var sessaoTrabalho, out var aviso2))
+            if (!consulta.TryGetValue(out var sessaoTrabalho, out var aviso))
             {
                 await messageDialog.ShowAsync(
-                    PulvAplicativo.SessoesTrabalhoNaoEncontradas + aviso2.ToString(),
+                    PulvAplicativo.SessoesTrabalhoNaoEncontradas + aviso.ToString(),
                     null,
                     EventLevel.Error,
                     MessageDialogResult.OK).WithSync();
@@ -456,11 +456,11 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 {
                     // Null entries are dropped before the sections are flattened, so the loops
                     // below can read Secoes directly.
-                    IEnumerable<Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados.TelemetriaContinuaGeometria> t = paginaTelemetriasContinua.Itens.Where(x => x != null).ToArray();
+                    IEnumerable<Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados.TelemetriaContinuaGeometria> telemetrias = paginaTelemetriasContinua.Itens.Where(x => x != null).ToArray();
 
                     // Only sections with at least one vertex can supply the origin. If none have
                     // one, the whole layer step is skipped.
-                    var primeiraTelemetriaComSecoes = t.SelectMany(t => t.Secoes)
+                    var primeiraTelemetriaComSecoes = telemetrias.SelectMany(t => t.Secoes)
                     .FirstOrDefault(s => s.Geometria.Length > 0);
 
                     if (primeiraTelemetriaComSecoes != null)
@@ -485,9 +485,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                 float totalLitrosPorMinuto = 0;
                                 float totalErroDaDose = 0;
                                 float totalVelocidade = 0;
-                                foreach (var obj in t)
+                                foreach (var telemetria in telemetrias)
                                 {
-                                    foreach (var geoWithSection in obj.Secoes)
+                                    foreach (var geoWithSection in telemetria.Secoes)
                                     {
                                         contSecoes++;
                                         // A missing sensor counts as 0 but still increments
@@ -568,8 +568,8 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
                 if (consulta.TryGetValue(out var paginaTelemetriasContinua, out var aviso) && aviso == AvisosTelemetriaContinua.Sucesso)
                 {
-                    IEnumerable<Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados.TelemetriaContinuaGeometria> t = paginaTelemetriasContinua.Itens.Where(x => x != null).ToArray();
-                    var primeiraTelemetriaComSecoes = t.SelectMany(t => t.Secoes)
+                    IEnumerable<Solribex.Maquina.Mensagens.ModuloOperacao.TelemetriasContinua.Dados.TelemetriaContinuaGeometria> telemetrias = paginaTelemetriasContinua.Itens.Where(x => x != null).ToArray();
+                    var primeiraTelemetriaComSecoes = telemetrias.SelectMany(t => t.Secoes)
                     .FirstOrDefault(s => s.Geometria.Length > 0);
 
                     if (primeiraTelemetriaComSecoes != null)
@@ -578,9 +578,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                         int contSecoes = 0;
                         float totalDistancia = 0;
                         float totalVelocidade = 0;
-                        foreach (var obj in t)
+                        foreach (var telemetria in telemetrias)
                         {
-                            foreach (var geoWithSection in obj.Secoes)
+                            foreach (var geoWithSection in telemetria.Secoes)
                             {
                                 contSecoes++;
                                 var distancia = geoWithSection.ColecaoValorSensor.ListaSensores.FirstOrDefault(x => x.IdentidadeSensor == FabricaIdentidadeSensorVeiculo.DistanciaLinha);

@@ -197,11 +197,11 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
         // On failure the warning is appended to the message. Returning skips the work-session
         // query, and the totals keep their earlier values.
-        if (!consulta.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso1))
+        if (!consulta.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo avisoSessaoDoDispositivo))
         {
             await messageDialog.ShowAsync
             (
-                PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1,
+                PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + avisoSessaoDoDispositivo,
                 default,
                 EventLevel.Error
             ).WithSync();
@@ -224,15 +224,15 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
         // Asks for the first page only (start 0, size 100), so sessions beyond the first 100 are
         // not included in the totals.
-        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> consulta2 =
+        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> consultaSessoesDeTrabalho =
             await bus.Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao).WithSync();
 
         // On failure the totals are left untouched and no division takes place.
-        if (!consulta2.TryGetValue(out PaginaResultado<SessaoDeTrabalho> sessaoTrabalho, out AvisosSessaoDeTrabalho aviso2))
+        if (!consultaSessoesDeTrabalho.TryGetValue(out PaginaResultado<SessaoDeTrabalho> sessaoTrabalho, out AvisosSessaoDeTrabalho avisoSessaoDeTrabalho))
         {
             await messageDialog.ShowAsync
             (
-                PulvAplicativo.SessoesTrabalhoNaoEncontradas + aviso2,
+                PulvAplicativo.SessoesTrabalhoNaoEncontradas + avisoSessaoDeTrabalho,
                 default,
                 EventLevel.Error
             ).WithSync();
@@ -256,11 +256,11 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
         // Same device-session lookup as in the spraying method. Either call stores the identity
         // that the job-name query needs.
-        if (!consulta.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso1))
+        if (!consulta.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo avisoSessaoDoDispositivo))
         {
             await messageDialog.ShowAsync
             (
-                PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1,
+                PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + avisoSessaoDoDispositivo,
                 default,
                 EventLevel.Error
             ).WithSync();
@@ -280,15 +280,15 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
                 false
             );
 
-        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> consulta2 =
+        Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho> consultaSessoesDeTrabalho =
             await bus.Send(obterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao).WithSync();
 
         // On failure the average speed is not divided, because the method returns first.
-        if (!consulta2.TryGetValue(out PaginaResultado<SessaoDeTrabalho> sessaoTrabalho, out AvisosSessaoDeTrabalho aviso2))
+        if (!consultaSessoesDeTrabalho.TryGetValue(out PaginaResultado<SessaoDeTrabalho> sessaoTrabalho, out AvisosSessaoDeTrabalho avisoSessaoDeTrabalho))
         {
             await messageDialog.ShowAsync
             (
-                PulvAplicativo.SessoesTrabalhoNaoEncontradas + aviso2,
+                PulvAplicativo.SessoesTrabalhoNaoEncontradas + avisoSessaoDeTrabalho,
                 default,
                 EventLevel.Error
             ).WithSync();

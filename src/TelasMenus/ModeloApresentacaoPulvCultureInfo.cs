@@ -68,7 +68,7 @@ public class ModeloApresentacaoPulvCultureInfo : PresentationModelBase<Void, Voi
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             // The same device identity fills both arguments of ObterDispositivo.
             var consultaDisp = await bus.Send(new ObterDispositivo(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, sessaoDoDispositivo.Identidade.IdentidadeDispositivo));
-            if (consultaDisp.TryGetValue(out var disp, out var avisos2) && avisos2 == default)
+            if (consultaDisp.TryGetValue(out var disp, out var avisosDispositivo) && avisosDispositivo == default)
             {
                 switch (disp.TipoLinguagem.Linguagem)
                 {

@@ -99,9 +99,9 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 .WithSync();
 
             // With no session, only a warning is shown and the job name stays as it was.
-            if (!consultaObterSessaoDoDispositivo.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso1))
+            if (!consultaObterSessaoDoDispositivo.TryGetValue(out SessaoDoDispositivo sessaoDoDispositivo, out AvisosSessaoDoDispositivo avisosSessaoDoDispositivo))
             {
-                await messageDialog.ShowAsync(PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + aviso1.ToString(), null, EventLevel.Warning, MessageDialogResult.OK)
+                await messageDialog.ShowAsync(PulvAplicativo.ModeloApresentacaoRelatorioSessaoDispositivoNaoEncontrada + avisosSessaoDoDispositivo.ToString(), null, EventLevel.Warning, MessageDialogResult.OK)
                     .WithSync();
                 return;
             }
@@ -112,7 +112,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
             // If the job is not found, the warning is dropped and the label keeps its earlier
             // value.
-            if (consultaTrabalho.TryGetValue(out Trabalho trabalho, out AvisosTrabalho @in))
+            if (consultaTrabalho.TryGetValue(out Trabalho trabalho, out AvisosTrabalho avisosTrabalho))
             {
                 NomeDoTrabalho = trabalho.Nome;
             }
