@@ -565,7 +565,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             Position2D pos = ModeloAplicacaoControladorVeiculoGuia.Controlador.StatusControlador.Posicao;
             UtmZoneRelative posUtm = new UtmZoneRelative(pos);
             var pontoA =
-                ((Solribex.Mathematics.Model.Geographic.UtmZone)posUtm).ConvertGeoToUtm(ModeloAplicacaoControladorVeiculoGuia
+                posUtm.ConvertGeoToUtm(ModeloAplicacaoControladorVeiculoGuia
                     .PontoA);
             // Point A is converted into a UTM zone built from the current vehicle position, and
             // its distance from that zone's origin is compared with 10 metres. The result is false

@@ -624,7 +624,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			{
 				var geoPolygon = polygonShapeList.SelectMany(p => p.Polygons.Select(x =>
 					new GeoPolygon2D(x.PolyLine2D.Points.Select(point => new Position2D(
-							new ArcDegree((double)point.Y!), new ArcDegree((double)point.X!)))
+							new ArcDegree(point.Y), new ArcDegree(point.X)))
 						.ToArray()))).ToArray();
 				ModeloAplicacaoControladorVeiculoGuia.ComandoImportarBordadura.Execute(geoPolygon[0]);
 				CarregarShapeImportadoBoolean = false;
@@ -670,7 +670,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			{
 				var geoPolyLine = polyLineShapeList.SelectMany(x => x.PolyLines.Select(y =>
 					new GeoPolyLine2D(y.Points.Select(point => new Position2D(
-							new ArcDegree((double)point.Y!), new ArcDegree((double)point.X!)))
+							new ArcDegree(point.Y), new ArcDegree(point.X)))
 						.ToArray()))).ToArray();
 				ModeloAplicacaoControladorVeiculoGuia.ComandoImportarLinhas.Execute(geoPolyLine);
 				CarregarShapeImportadoBoolean = false;
