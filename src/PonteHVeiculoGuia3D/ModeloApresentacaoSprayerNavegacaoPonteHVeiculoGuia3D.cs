@@ -547,14 +547,13 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // trigger the re-initialization.
             if (larguraPulv != larguraVeiculo)
             {
-                Result<DispositivoControlando<ParametroTipoAplicacaoVeiculo>, AvisosDispositivoControlando> consulta3 =
-                    await RepositorioDispositivoControlandoVeiculo
-                          .ObterOuInicializar(Bus,
-                                              sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
-                                              sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
-                                              IdentidadeTipoControladorVeiculo.GuiaViaExterna,
-                                              listLarguraPulv)
-                          .WithSync();
+                await RepositorioDispositivoControlandoVeiculo
+                      .ObterOuInicializar(Bus,
+                                          sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
+                                          sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
+                                          IdentidadeTipoControladorVeiculo.GuiaViaExterna,
+                                          listLarguraPulv)
+                      .WithSync();
             }
         }
 
@@ -622,8 +621,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             var utmPosCarro = new UtmZoneRelative(pos);
             var utmPos = utmPosCarro.ConvertGeoToUtm(ModeloAplicacaoControladorVeiculoGuia.PontoA);
             // The limit is strictly more than 10 m from point A.
-            var func = utmPos.ToMetrePoint().Distance(Point2D.Zero) > 10;
-            return func;
+            return utmPos.ToMetrePoint().Distance(Point2D.Zero) > 10;
         }
         #endregion
 

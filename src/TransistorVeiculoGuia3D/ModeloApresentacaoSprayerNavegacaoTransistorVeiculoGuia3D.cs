@@ -316,7 +316,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 				dispositivoControlandoVeiculo.Secoes!.Select(x => x.Largura).ToArray();
 			if (!listLarguraPulv.SequenceEqual(listLarguraVeiculo))
 			{
-				var consulta3 = await RepositorioDispositivoControlandoVeiculo
+				await RepositorioDispositivoControlandoVeiculo
 						.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 							sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 							IdentidadeTipoControladorVeiculo.VeiculoGuia, listLarguraPulv).WithSync();
