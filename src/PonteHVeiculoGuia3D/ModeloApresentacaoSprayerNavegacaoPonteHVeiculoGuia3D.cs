@@ -439,7 +439,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             // treats a null session as "nothing to load".
             if (obter.TryGetValue(out sessaoDoDispositivo, out AvisosSessaoDoDispositivo aviso))
             {
-                Result<DispositivoControlando<ParametroTipoAplicacaoPulverizacao>, AvisosDispositivoControlando> consulta2 =
+                Result<DispositivoControlando<ParametroTipoAplicacaoPulverizacao>, AvisosDispositivoControlando> consultaDispositivoControlando =
                     await RepositorioDispositivoControlandoPulverizacao
                           .Obter(Bus,
                                  sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -447,7 +447,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                  IdentidadeTipoControladorPulverizacao.Pulverizador)
                           .WithSync();
 
-                if (!consulta2.TryGetValue(out dispositivoControlandoPulv, out AvisosDispositivoControlando avisoControlando))
+                if (!consultaDispositivoControlando.TryGetValue(out dispositivoControlandoPulv, out AvisosDispositivoControlando avisoControlando))
                 {
                     Result<DispositivoAplicando<MetasSensorPulverizacao, MetasAlarmePulverizacao, MetasIndicadorPulverizacao, ParametroTipoAplicacaoPulverizacao>, AvisosDispositivoAplicando> consultaDispositivoAplicando =
                         await RepositorioDispositivoAplicandoPulverizacao
@@ -459,7 +459,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     if (!consultaDispositivoAplicando.TryGetValue(out DispositivoAplicando<MetasSensorPulverizacao, MetasAlarmePulverizacao, MetasIndicadorPulverizacao, ParametroTipoAplicacaoPulverizacao> dispositivoAplicando, out AvisosDispositivoAplicando avisoAplicando))
                         return;
 
-                    Result<DispositivoControlando<ParametroTipoAplicacaoPulverizacao>, AvisosDispositivoControlando> consulta3 =
+                    Result<DispositivoControlando<ParametroTipoAplicacaoPulverizacao>, AvisosDispositivoControlando> inicializacaoDispositivoControlando =
                         await RepositorioDispositivoControlandoPulverizacao
                               .ObterOuInicializar(Bus,
                                                   sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -471,7 +471,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                                   new Metre(3))
                               .WithSync();
 
-                    if (!consulta3.TryGetValue(out dispositivoControlandoPulv, out avisoControlando))
+                    if (!inicializacaoDispositivoControlando.TryGetValue(out dispositivoControlandoPulv, out avisoControlando))
                     {
                         return;
                     }
@@ -491,7 +491,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 return;
             }
 
-            Result<DispositivoControlando<ParametroTipoAplicacaoVeiculo>, AvisosDispositivoControlando> consulta2 =
+            Result<DispositivoControlando<ParametroTipoAplicacaoVeiculo>, AvisosDispositivoControlando> consultaDispositivoControlando =
                 await RepositorioDispositivoControlandoVeiculo
                       .Obter(Bus,
                              sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -499,7 +499,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                              IdentidadeTipoControladorVeiculo.GuiaViaExterna)
                       .WithSync();
 
-            if (!consulta2.TryGetValue(out dispositivoControlandoVeiculo, out AvisosDispositivoControlando avisoControlando))
+            if (!consultaDispositivoControlando.TryGetValue(out dispositivoControlandoVeiculo, out AvisosDispositivoControlando avisoControlando))
             {
                 Result<DispositivoAplicando<MetasSensorVeiculo, MetasAlarmeVeiculo, MetasIndicadorVeiculo, ParametroTipoAplicacaoVeiculo>, AvisosDispositivoAplicando> consultaDispositivoAplicando =
                     await RepositorioDispositivoAplicandoVeiculo
@@ -511,7 +511,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 if (!consultaDispositivoAplicando.TryGetValue(out DispositivoAplicando<MetasSensorVeiculo, MetasAlarmeVeiculo, MetasIndicadorVeiculo, ParametroTipoAplicacaoVeiculo> dispositivoAplicando, out AvisosDispositivoAplicando avisoAplicando))
                     return;
 
-                Result<DispositivoControlando<ParametroTipoAplicacaoVeiculo>, AvisosDispositivoControlando> consulta3 =
+                Result<DispositivoControlando<ParametroTipoAplicacaoVeiculo>, AvisosDispositivoControlando> inicializacaoDispositivoControlando =
                     await RepositorioDispositivoControlandoVeiculo
                           .ObterOuInicializar(Bus,
                                               sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -523,7 +523,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                               new Metre(3))
                           .WithSync();
 
-                if (!consulta3.TryGetValue(out dispositivoControlandoVeiculo, out avisoControlando))
+                if (!inicializacaoDispositivoControlando.TryGetValue(out dispositivoControlandoVeiculo, out avisoControlando))
                 {
                     return;
                 }

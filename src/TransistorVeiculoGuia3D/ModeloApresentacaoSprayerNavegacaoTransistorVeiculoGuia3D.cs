@@ -240,14 +240,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			var sessao = await Bus.Send(new ObterSessaoDoDispositivo()).WithSync();
 			if (sessao.TryGetValue(out sessaoDoDispositivo, out var _))
 			{
-				var consulta2 = await RepositorioDispositivoControlandoPulverizacao
+				var consultaDispositivoControlando = await RepositorioDispositivoControlandoPulverizacao
 					.Obter(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 						sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 						IdentidadeTipoControladorPulverizacao.PulverizacaoTransistor).WithSync();
 				// When no transistor controller is found, the applying device is obtained or
 				// created first. The controller is then created with four sections of 3 m each, 12
 				// m of width in all.
-				if (!consulta2.TryGetValue(out dispositivoControlandoPulv!, out _))
+				if (!consultaDispositivoControlando.TryGetValue(out dispositivoControlandoPulv!, out _))
 				{
 					var consultaDispositivoAplicando = await RepositorioDispositivoAplicandoPulverizacao
 						.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -255,11 +255,11 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 					// If the applying device cannot be obtained, dispositivoControlandoPulv stays
 					// null, and the vehicle step later skips the width copy.
 					if (!consultaDispositivoAplicando.TryGetValue(out _, out _)) return;
-					var consulta3 = await RepositorioDispositivoControlandoPulverizacao
+					var inicializacaoDispositivoControlando = await RepositorioDispositivoControlandoPulverizacao
 						.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 							sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 							IdentidadeTipoControladorPulverizacao.PulverizacaoTransistor, [new Metre(3), new Metre(3), new Metre(3), new Metre(3)]).WithSync();
-					if (!consulta3.TryGetValue(out dispositivoControlandoPulv!, out _))
+					if (!inicializacaoDispositivoControlando.TryGetValue(out dispositivoControlandoPulv!, out _))
 					{
 						return;
 					}
@@ -275,13 +275,13 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			{
 				return;
 			}
-			var consulta2 = await RepositorioDispositivoControlandoVeiculo
+			var consultaDispositivoControlando = await RepositorioDispositivoControlandoVeiculo
 				.Obter(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 					sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 					IdentidadeTipoControladorVeiculo.VeiculoGuia, default).WithSync();
 			// This mirrors the sprayer path: the applying device is made first, then the guidance
 			// controller with four 3 m sections.
-			if (!consulta2.TryGetValue(out dispositivoControlandoVeiculo!, out _))
+			if (!consultaDispositivoControlando.TryGetValue(out dispositivoControlandoVeiculo!, out _))
 			{
 				var consultaDispositivoAplicando = await RepositorioDispositivoAplicandoVeiculo
 					.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
@@ -290,11 +290,11 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 				if (!consultaDispositivoAplicando.TryGetValue(out _, out _))
 					return;
 
-				var consulta3 = await RepositorioDispositivoControlandoVeiculo
+				var inicializacaoDispositivoControlando = await RepositorioDispositivoControlandoVeiculo
 					.ObterOuInicializar(Bus, sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
 						sessaoDoDispositivo.Identidade.IdentidadeDispositivo, IdentidadeTipoControladorVeiculo.VeiculoGuia, [new Metre(3), new Metre(3), new Metre(3), new Metre(3)])
 					.WithSync();
-				if (!consulta3.TryGetValue(out dispositivoControlandoVeiculo!, out _))
+				if (!inicializacaoDispositivoControlando.TryGetValue(out dispositivoControlandoVeiculo!, out _))
 				{
 					return;
 				}
