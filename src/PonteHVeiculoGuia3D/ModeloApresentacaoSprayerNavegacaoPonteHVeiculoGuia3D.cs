@@ -594,7 +594,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// Controlador of the sprayer model must be loaded, because it is dereferenced without a
         /// null check.
         /// </summary>
-        private async Task TaskAlterarComando(object? other = null)
+        private async Task TaskAlterarComando(object? dose = null)
         {
             AvisosControlador aviso = await Bus.Send(new ComandoSetTimeTelemetria(ModeloAplicacaoControladorPulverizacaoPonteH.Controlador.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorPulverizacaoPonteH.Controlador.Identidade, TimeDose)).WithSync();
             if (aviso != AvisosControlador.SemPendencias)
@@ -645,26 +645,26 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                     case NotifyCollectionChangedAction.Add:
                     case NotifyCollectionChangedAction.Replace:
                         // This cast throws if the collection ever holds an item of another type.
-                        foreach (DispositivoTrabalhandoPorAplicacao dispositivoTrabalhandoPortAplicacao in e.NewItems)
+                        foreach (DispositivoTrabalhandoPorAplicacao dispositivoTrabalhandoPorAplicacao in e.NewItems)
                         {
-                            if (dispositivoTrabalhandoPortAplicacao.Identidade.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Veiculo)
+                            if (dispositivoTrabalhandoPorAplicacao.Identidade.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Veiculo)
                             {
-                                dispositivoTrabalhandoPortAplicacao.Visivel = false;
+                                dispositivoTrabalhandoPorAplicacao.Visivel = false;
                             }
-                            else if (dispositivoTrabalhandoPortAplicacao.Identidade.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Pulverizacao)
+                            else if (dispositivoTrabalhandoPorAplicacao.Identidade.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Pulverizacao)
                             {
-                                dispositivoTrabalhandoPortAplicacao.Visivel = true;
+                                dispositivoTrabalhandoPorAplicacao.Visivel = true;
                                 // All sprayer entries share the same three legend instances
                                 // declared below. A change to one legend shows on every device.
-                                dispositivoTrabalhandoPortAplicacao.ColecaoApontamentoAlarme.Legenda = legendaTelemetriaApontamentoAlarme;
-                                dispositivoTrabalhandoPortAplicacao.ColecaoApontamentoAlarme.Visivel = false;
-                                dispositivoTrabalhandoPortAplicacao.ColecaoApontamentoAlarmeResumido.Legenda = legendaTelemetriaApontamentoAlarmeResumida;
-                                dispositivoTrabalhandoPortAplicacao.ColecaoApontamentoAlarmeResumido.Visivel = false;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoApontamentoAlarme.Legenda = legendaTelemetriaApontamentoAlarme;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoApontamentoAlarme.Visivel = false;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoApontamentoAlarmeResumido.Legenda = legendaTelemetriaApontamentoAlarmeResumida;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoApontamentoAlarmeResumido.Visivel = false;
                                 // Continuous telemetry is colored by the dose error percentage
                                 // sensor and keeps a legend for each section.
-                                dispositivoTrabalhandoPortAplicacao.ColecaoTelemetriaContinua.LegendaSecao = true;
-                                dispositivoTrabalhandoPortAplicacao.ColecaoTelemetriaContinua.Legenda = legendaTelemetriaContinua;
-                                dispositivoTrabalhandoPortAplicacao.ColecaoTelemetriaContinua.IdentidadeSensor = FabricaIdentidadeSensorPulverizacao.ErroDosePorcentagem;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoTelemetriaContinua.LegendaSecao = true;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoTelemetriaContinua.Legenda = legendaTelemetriaContinua;
+                                dispositivoTrabalhandoPorAplicacao.ColecaoTelemetriaContinua.IdentidadeSensor = FabricaIdentidadeSensorPulverizacao.ErroDosePorcentagem;
                             }
                         }
 
@@ -854,10 +854,10 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             {
                 // Shapefile points are read with Y as latitude and X as longitude, in degrees.
                 // Only the first polygon is sent, even when the single shape holds several rings.
-                GeoPolygon2D[] geoPolyLine2Ds = shapes.SelectMany(p => p.Polygons.Select(x => new GeoPolygon2D(x.PolyLine2D.Points.Select(point => new Position2D(new ArcDegree(point.Y), new ArcDegree(point.X))).ToArray())))
+                GeoPolygon2D[] geoPolygon2Ds = shapes.SelectMany(p => p.Polygons.Select(x => new GeoPolygon2D(x.PolyLine2D.Points.Select(point => new Position2D(new ArcDegree(point.Y), new ArcDegree(point.X))).ToArray())))
                                                       .ToArray();
 
-                ModeloAplicacaoControladorVeiculoGuia.ComandoImportarBordadura.Execute(geoPolyLine2Ds[0]);
+                ModeloAplicacaoControladorVeiculoGuia.ComandoImportarBordadura.Execute(geoPolygon2Ds[0]);
                 CarregarShapeImportadoBoolean = false;
             }
             else
