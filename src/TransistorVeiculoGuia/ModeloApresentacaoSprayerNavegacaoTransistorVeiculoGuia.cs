@@ -499,14 +499,14 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 		// The UTM frame is centred on the vehicle's current position, so converting point A gives
 		// its offset from the vehicle and its distance from Point2D.Zero is the vehicle-to-A
 		// distance in metres.
-		UtmZoneRelative pontoAUtm =
+		UtmZoneRelative zonaUtmVeiculo =
 				new UtmZoneRelative(
 					this.ModeloAplicacaoControladorVeiculoGuia
 						.Controlador
 						.StatusControlador
 						.Posicao);
 
-		var distancia = pontoAUtm.ConvertGeoToUtm(ModeloAplicacaoControladorVeiculoGuia.PontoA)
+		var distancia = zonaUtmVeiculo.ConvertGeoToUtm(ModeloAplicacaoControladorVeiculoGuia.PontoA)
 			.ToMetrePoint()
 			.Distance(Point2D.Zero);
 
@@ -628,11 +628,11 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 		// (case-sensitive); a name with extra dots such as "a.b.shp" splits into three parts and
 		// is rejected here because part [1] is then "b".
 		var nameShp = shpFile.Item1.Split('.');
-		var dbfShp = dbfFile.Item1.Split('.');
+		var nameDbf = dbfFile.Item1.Split('.');
 
-		if (nameShp.Length < 2 || dbfShp.Length < 2)
+		if (nameShp.Length < 2 || nameDbf.Length < 2)
 			return;
-		if (nameShp[0] != dbfShp[0] || nameShp[1] != "shp" || dbfShp[1] != "dbf")
+		if (nameShp[0] != nameDbf[0] || nameShp[1] != "shp" || nameDbf[1] != "dbf")
 			return;
 		CarregarShapeImportadoBoolean = true;
 	}
@@ -645,19 +645,19 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 			return;
 
 		var nameShp = shpFile.Item1.Split('.');
-		var extensionShp = dbfFile.Item1.Split('.');
+		var nameDbf = dbfFile.Item1.Split('.');
 
-		if (nameShp.Length < 2 || extensionShp.Length < 2)
+		if (nameShp.Length < 2 || nameDbf.Length < 2)
 			return;
-		if (nameShp[0] != extensionShp[0] || nameShp[1] != "shp" || extensionShp[1] != "dbf")
+		if (nameShp[0] != nameDbf[0] || nameShp[1] != "shp" || nameDbf[1] != "dbf")
 			return;
 
-		var poligons = ShapefileParser
+		var shapeMap = ShapefileParser
 			.ReadShapeFile(
 				shpFile.Item2,
 				dbfFile.Item2);
 
-		List<PolygonShape> poligonos = poligons.Shapes.OfType<PolygonShape>().ToList();
+		List<PolygonShape> poligonos = shapeMap.Shapes.OfType<PolygonShape>().ToList();
 		// Only a file holding exactly one polygon shape is imported; zero or several polygon
 		// shapes show the "not a polygon" error instead.
 		if (poligonos.Count == 1)
@@ -706,16 +706,16 @@ public class ModeloApresentacaoSprayerNavegacaoTransistorVeiculoGuia :
 			return;
 		}
 		var nameShp = shpFile.Item1.Split('.');
-		var extensionShp = dbfFile.Item1.Split('.');
+		var nameDbf = dbfFile.Item1.Split('.');
 
-		if (nameShp.Length < 2 || extensionShp.Length < 2)
+		if (nameShp.Length < 2 || nameDbf.Length < 2)
 			return;
-		if (nameShp[0] != extensionShp[0] || nameShp[1] != "shp" || extensionShp[1] != "dbf")
+		if (nameShp[0] != nameDbf[0] || nameShp[1] != "shp" || nameDbf[1] != "dbf")
 			return;
-		var linhas = ShapefileParser.ReadShapeFile(
+		var shapeMap = ShapefileParser.ReadShapeFile(
 			shpFile.Item2,
 			dbfFile.Item2);
-		List<PolyLineShape> polylines = linhas.Shapes.OfType<PolyLineShape>().ToList();
+		List<PolyLineShape> polylines = shapeMap.Shapes.OfType<PolyLineShape>().ToList();
 		// Every part of every polyline shape is flattened into one array, so a file holding 2
 		// shapes of 3 parts each sends 6 lines.
 		if (polylines.Count > 0)
