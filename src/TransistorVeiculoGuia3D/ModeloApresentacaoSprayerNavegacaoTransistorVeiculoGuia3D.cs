@@ -584,12 +584,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			// Both names must have the same text before the first dot and exactly the lowercase
 			// extensions shp and dbf, as in "talhao.shp" with "talhao.dbf". Names like
 			// "talhao.v2.shp" or "TALHAO.SHP" fail, because the second part is compared as is.
-			var nomeArquivo = shpFile.Item1.Split('.');
-			var nomeArquivoBase = dbfFile.Item1.Split('.');
-			if (nomeArquivo.Length < 2 || nomeArquivoBase.Length < 2 ||
-			    nomeArquivo[0] != nomeArquivoBase[0] ||
-			    nomeArquivo[1] != "shp" ||
-			    nomeArquivoBase[1] != "dbf")
+			var nomeArquivoShp = shpFile.Item1.Split('.');
+			var nomeArquivoDbf = dbfFile.Item1.Split('.');
+			if (nomeArquivoShp.Length < 2 || nomeArquivoDbf.Length < 2 ||
+			    nomeArquivoShp[0] != nomeArquivoDbf[0] ||
+			    nomeArquivoShp[1] != "shp" ||
+			    nomeArquivoDbf[1] != "dbf")
 			{
 				return;
 			}
@@ -606,12 +606,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 
 			// The pair check is repeated here because this command does not depend on the flag set
 			// by CheckIfFileCanBeLoaded.
-			var nomeArquivo = shpFile.Item1.Split('.');
-			var nomeArquivoBase = dbfFile.Item1.Split('.');
-			if (nomeArquivo.Length < 2 || nomeArquivoBase.Length < 2 ||
-			    nomeArquivo[0] != nomeArquivoBase[0] ||
-			    nomeArquivo[1] != "shp" ||
-			    nomeArquivoBase[1] != "dbf")
+			var nomeArquivoShp = shpFile.Item1.Split('.');
+			var nomeArquivoDbf = dbfFile.Item1.Split('.');
+			if (nomeArquivoShp.Length < 2 || nomeArquivoDbf.Length < 2 ||
+			    nomeArquivoShp[0] != nomeArquivoDbf[0] ||
+			    nomeArquivoShp[1] != "shp" ||
+			    nomeArquivoDbf[1] != "dbf")
 			{
 				return;
 			}
@@ -652,12 +652,12 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 				return;
 			}
 
-			var nomeArquivo = shpFile.Item1.Split('.');
-			var nomeArquivoBase = dbfFile.Item1.Split('.');
-			if (nomeArquivo.Length < 2 || nomeArquivoBase.Length < 2 ||
-			    nomeArquivo[0] != nomeArquivoBase[0] ||
-			    nomeArquivo[1] != "shp" ||
-			    nomeArquivoBase[1] != "dbf")
+			var nomeArquivoShp = shpFile.Item1.Split('.');
+			var nomeArquivoDbf = dbfFile.Item1.Split('.');
+			if (nomeArquivoShp.Length < 2 || nomeArquivoDbf.Length < 2 ||
+			    nomeArquivoShp[0] != nomeArquivoDbf[0] ||
+			    nomeArquivoShp[1] != "shp" ||
+			    nomeArquivoDbf[1] != "dbf")
 			{
 				return;
 			}
