@@ -824,8 +824,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         /// </summary>
         private async Task FuncaoListaAlarmes()
         {
-            // This uses the guide vehicle's selected job. The shown code does not check it for
-            // null.
+            // This uses the guide vehicle's selected job without checking it for null.
             await navigationController.PushAsync(fabricaApresentacaoListaDeAlarmes.Create(),
                 ModeloAplicacaoControladorVeiculoGuia.TrabalhoSelecionado.Identidade);
         }
