@@ -42,7 +42,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
             }
         }
 
-        protected AplicativoSprayer(Bus bus ,MessageDialog messageDialog,SynchronizationContext synchronizatonContext,NavigationController navigationController, Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0, Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1, Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2, Factory<PresenterBase<TConfig3, SessaoDoDispositivo, Void>> fabrica3, Factory<PresenterBase<TConfig4, SessaoDoDispositivo, Void>> fabrica4, Factory<PresenterBase<TConfig5, SessaoDoDispositivo, Void>> fabrica5) : base(bus, messageDialog, synchronizatonContext, navigationController, fabrica0, fabrica1, fabrica2, fabrica3, fabrica4, fabrica5)
+        protected AplicativoSprayer(Bus bus ,MessageDialog messageDialog,SynchronizationContext synchronizationContext,NavigationController navigationController, Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0, Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1, Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2, Factory<PresenterBase<TConfig3, SessaoDoDispositivo, Void>> fabrica3, Factory<PresenterBase<TConfig4, SessaoDoDispositivo, Void>> fabrica4, Factory<PresenterBase<TConfig5, SessaoDoDispositivo, Void>> fabrica5) : base(bus, messageDialog, synchronizationContext, navigationController, fabrica0, fabrica1, fabrica2, fabrica3, fabrica4, fabrica5)
         {
             // Starts with an empty device record so bindings never see null before the repository
             // result arrives in InicializarConfiguracaoPadrao.

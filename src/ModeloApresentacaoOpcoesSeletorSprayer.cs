@@ -24,14 +24,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         #region Construtor
 
         public ModeloApresentacaoOpcoesSeletorSprayer(Bus bus, MessageDialog messageDialog, NavigationController navigationController
-          , SynchronizationContext synchronizatonContext
+          , SynchronizationContext synchronizationContext
           , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia, SessaoDoDispositivo, Void>> fabrica0
           , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia, SessaoDoDispositivo, Void>> fabrica1
           , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoNenhum, SessaoDoDispositivo, Void>> fabrica2
         , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoNenhum, SessaoDoDispositivo, Void>> fabrica3
         , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoTransistorVeiculoGuia3D, SessaoDoDispositivo, Void>> fabrica4
         , Factory<PresenterBase<ModeloApresentacaoConfiguracaoPulverizacaoPonteHVeiculoGuia3D, SessaoDoDispositivo, Void>> fabrica5)
-           : base(bus, messageDialog, synchronizatonContext, navigationController, fabrica0, fabrica1, fabrica2, fabrica3, fabrica4
+           : base(bus, messageDialog, synchronizationContext, navigationController, fabrica0, fabrica1, fabrica2, fabrica3, fabrica4
            , fabrica5)
         {
             // Back command. It pops this screen off the navigation stack and runs the pop through

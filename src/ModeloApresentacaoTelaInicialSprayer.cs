@@ -70,7 +70,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
             // These three run before OnRunStarting has a session. At this point ObterStrings only
             // sets NomeDoTrabalho to "Sem trabalho". The async void calls return at their first
             // await, so the commands below are assigned right away.
-            GetNumeroDeSeriaDispositivo();
+            GetNumeroDeSerieDispositivo();
             GetInformacaoVersao();
             ObterStrings();
 
@@ -577,7 +577,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer
         /// Método para obter número de serie do dispositivo.
         /// </summary>
 #pragma warning disable S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
-        private async void GetNumeroDeSeriaDispositivo()
+        private async void GetNumeroDeSerieDispositivo()
 #pragma warning restore S2221 // "Exception" should not be caught when not required by called methods (or code paths) //Falso positivo
         {
             try

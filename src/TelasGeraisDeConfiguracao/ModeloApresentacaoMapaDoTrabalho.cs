@@ -269,7 +269,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                             // contour and the filled telemetry extents.
                             _ = ConfigurarCamara();
                             await DesenharContorno();
-                            await PrencherTelemetriasContinuas();
+                            await PreencherTelemetriasContinuas();
                             _ = TaskEnquadrarView();
                         }
                     });
@@ -433,7 +433,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             ignore = await bus.Send(new RedesenharMapa(identidadeMapa)).NoSync();
         }
 
-        private async Task PrencherTelemetriasContinuas()
+        private async Task PreencherTelemetriasContinuas()
         {
             if (identidadeMapa != null && sessaoDoDispositivo != null)
             {
@@ -543,7 +543,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                 // Row spacing comes from the vehicle telemetry. It is read only
                                 // after the spraying layer is built, and only when spraying
                                 // sections with geometry were found.
-                                await PrencherTelemetriasContinuasVeiculo().WithSync();
+                                await PreencherTelemetriasContinuasVeiculo().WithSync();
                             }
                         }
                     }
@@ -551,7 +551,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             }
         }
 
-        private async Task PrencherTelemetriasContinuasVeiculo()
+        private async Task PreencherTelemetriasContinuasVeiculo()
         {
             if (identidadeMapa != null && sessaoDoDispositivo != null)
             {
@@ -637,7 +637,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         private async Task AlterarLegenda(LegendWithPaint legenda)
         {
             // The legend belongs to the immutable layer, and that layer exists only after
-            // PrencherTelemetriasContinuas has found at least one section with geometry. Until
+            // PreencherTelemetriasContinuas has found at least one section with geometry. Until
             // then, changing the legend has no effect.
             if (identidadeMapaLayerImutavel == null) return;
             var ignore = await bus.Send(new AlterarLegendaImutavel(identidadeMapaLayerImutavel, legenda)).NoSync();

@@ -29,7 +29,7 @@ public class ModeloApresentacaoTelaSelecaoMenuConfiguracao : PresentationModelBa
     private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental;
 
     private IdentidadeDispositivo identidadeDispositivo;
-    private IdentidadeConfiguracaoAplicativoSprayer indentidadeConfiguracao;
+    private IdentidadeConfiguracaoAplicativoSprayer identidadeConfiguracao;
 
     private IdentidadeTipoControlador[] identidadesTiposControlador = [];
     public ModeloApresentacaoTelaSelecaoMenuConfiguracao(NavigationController navigationController, Bus bus, Factory<PresenterBase<ModeloApresentacaoTelaSelecaoMenuInstalacao, IdentidadeTipoControlador[], Void>> fabricaApresentacaoTelaSelecaoInstalacao, Factory<PresenterBase<Aplicativo.Sprayer.TelasGeraisDeConfiguracao.ModeloApresentacaoDoseTaxaFixa, IdentidadeTipoControlador[], float?>> fabricaApresentacaoDoseTaxaFixa, Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental)
@@ -119,7 +119,7 @@ public class ModeloApresentacaoTelaSelecaoMenuConfiguracao : PresentationModelBa
         // device identity.
         var consulta = await bus.Send(new Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.ObterSessaoDoDispositivo()).WithSync();
 
-        indentidadeConfiguracao = input;
+        identidadeConfiguracao = input;
 
         // The device identity is taken only when the session query succeeds and reports no
         // warning; otherwise the field keeps its earlier value, which is null on a first run.
@@ -130,7 +130,7 @@ public class ModeloApresentacaoTelaSelecaoMenuConfiguracao : PresentationModelBa
 
         // The null-forgiving operator only silences the compiler; when the session lookup above
         // failed, the repository receives whatever identidadeDispositivo already holds.
-        var obterConfig = await Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.ConfiguracaoAplicativos.RepositorioConfiguracaoAplicativoSprayer.Obter(bus, identidadeDispositivo!, indentidadeConfiguracao).WithSync();
+        var obterConfig = await Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSprayer.ConfiguracaoAplicativos.RepositorioConfiguracaoAplicativoSprayer.Obter(bus, identidadeDispositivo!, identidadeConfiguracao).WithSync();
 
         if (!obterConfig.TryGetValue(out var configuracaoAplicativo, out var aviso))
         {

@@ -17,7 +17,7 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao : PresentationModelBase
     /// Starts as a new instance, so valve setup gets a default identity if it opens before
     /// OnRunStarting.
     /// </summary>
-    private IdentidadeTipoControlador identidadTiposControladorPulverizacao = new();
+    private IdentidadeTipoControlador identidadeTipoControladorPulverizacao = new();
     public ModeloApresentacaoTelaSelecaoMenuManutencao(
         NavigationController navigationController,
         Factory<PresenterBase<ModeloApresentacaoConfiguracaoControladorFluxoIncremental, IdentidadeTipoControlador, Void>> fabricaApresentacaoConfiguracaoControladorFluxoIncremental)
@@ -35,7 +35,7 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao : PresentationModelBase
     {
         // The value is stored without checks; the caller shown sends the spraying entry or a
         // default instance.
-        identidadTiposControladorPulverizacao = input;
+        identidadeTipoControladorPulverizacao = input;
         return Task.CompletedTask;
     }
     /// <summary>
@@ -44,6 +44,6 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao : PresentationModelBase
     /// </summary>
     private async Task FuncaoConfigurarValvula()
     {
-        await navigationController.PushAsync(fabricaApresentacaoConfiguracaoControladorFluxoIncremental.Create(), identidadTiposControladorPulverizacao);
+        await navigationController.PushAsync(fabricaApresentacaoConfiguracaoControladorFluxoIncremental.Create(), identidadeTipoControladorPulverizacao);
     }
 }
