@@ -365,10 +365,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                 return;
             }
 
-            var count = sessaoTrabalho.Itens.Length;
-            var sessoesDeTrabalho = sessaoTrabalho.Itens.ToArray();
-
-            foreach (var sessaoDeTrabalho in sessoesDeTrabalho)
+            foreach (var sessaoDeTrabalho in sessaoTrabalho.Itens)
             {
                 SomaIndicadoresPulverizacao(new IndicadoresPulverizacao(sessaoDeTrabalho.ColecaoValorIndicador.ListaIndicadores));
             }
@@ -439,16 +436,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
             {
                 // All telemetry is requested in a single page with int.MaxValue as the page size,
                 // so no further pages are read.
-                var queryConsulta = bus.Send(new ObterTodasTelemetriasContinuaGeometriaPorTrabalhoPorAplicacao(
+                var consulta = await bus.Send(new ObterTodasTelemetriasContinuaGeometriaPorTrabalhoPorAplicacao(
                     sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                     new Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados.IdentidadeTrabalhoPorAplicacao(identidadeTrabalho,
                          Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Pulverizacao),
                     indicePagina: 0,
                     tamanhoPagina: int.MaxValue,
                     ignorarMismatchVersao: false,
-                    omitirGeometrias: false));
-
-                var consulta = await queryConsulta.NoSync();
+                    omitirGeometrias: false)).NoSync();
 
                 // A page that returns a warning other than Sucesso is treated like no data, and
                 // nothing is drawn.
@@ -516,7 +511,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
                                         // each polygon to be registered. The dose error value is
                                         // passed with each polygon, and the layer legend colours
                                         // the polygon by it.
-                                        var ignore2 = bus.Send(new CadastrarPoligonoImutavel(identidadeMapaLayerImutavel, polygon, erroDoseValor)).NoSync();
+                                        _ = bus.Send(new CadastrarPoligonoImutavel(identidadeMapaLayerImutavel, polygon, erroDoseValor)).NoSync();
                                         totalLitrosPorMinuto = totalLitrosPorMinuto + litroMinutoValor;
                                         totalErroDaDose = totalErroDaDose + erroDoseValor;
                                         totalVelocidade = totalVelocidade + velocidadeValor;
@@ -555,16 +550,14 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
         {
             if (identidadeMapa != null && sessaoDoDispositivo != null)
             {
-                var queryConsulta = bus.Send(new ObterTodasTelemetriasContinuaGeometriaPorTrabalhoPorAplicacao(
+                var consulta = await bus.Send(new ObterTodasTelemetriasContinuaGeometriaPorTrabalhoPorAplicacao(
                     sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                     new Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados.IdentidadeTrabalhoPorAplicacao(identidadeTrabalho,
                          Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Veiculo),
                     indicePagina: 0,
                     tamanhoPagina: int.MaxValue,
                     ignorarMismatchVersao: false,
-                    omitirGeometrias: false));
-
-                var consulta = await queryConsulta.NoSync();
+                    omitirGeometrias: false)).NoSync();
 
                 if (consulta.TryGetValue(out var paginaTelemetriasContinua, out var aviso) && aviso == AvisosTelemetriaContinua.Sucesso)
                 {

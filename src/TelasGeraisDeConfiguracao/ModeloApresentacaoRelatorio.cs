@@ -241,8 +241,7 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
         // Each session's indicator list is wrapped in a new IndicadoresPulverizacao and folded
         // into the screen's running totals.
-        SessaoDeTrabalho[] sessoesDeTrabalho = sessaoTrabalho.Itens.ToArray();
-        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessoesDeTrabalho)
+        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessaoTrabalho.Itens)
         {
             SomaIndicadoresPulverizacao(new IndicadoresPulverizacao(sessaoDeTrabalho.ColecaoValorIndicador.ListaIndicadores));
         }
@@ -298,8 +297,7 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
         // Taken before the loop, so the divisor is the number of sessions returned, including
         // those whose average speed was ignored.
         int count = sessaoTrabalho.Itens.Length;
-        SessaoDeTrabalho[] sessoesDeTrabalho = sessaoTrabalho.Itens.ToArray();
-        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessoesDeTrabalho)
+        foreach (SessaoDeTrabalho sessaoDeTrabalho in sessaoTrabalho.Itens)
         {
             SomaIndicadoresVeiculo(new IndicadoresVeiculo(sessaoDeTrabalho.ColecaoValorIndicador.ListaIndicadores));
         }

@@ -64,7 +64,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 		{ get => this.btnConfigDeslocamentoAntenaGps;
 			set
 			{
-				if (object.Equals((object) this.btnConfigDeslocamentoAntenaGps, (object) value))
+				if (object.Equals(this.btnConfigDeslocamentoAntenaGps, value))
 					return;
 				this.btnConfigDeslocamentoAntenaGps = value;
 				this.OnPropertyChanged(nameof (BtnConfigDeslocamentoAntenaGps));
@@ -77,7 +77,7 @@ namespace Solribex.Aplicacao.Pulverizacao.ModeloApresentacao.Aplicativo.Sprayer.
 			get => this.btnInformacaoDoGps;
 			set
 			{
-				if (object.Equals((object) this.btnInformacaoDoGps, (object) value))
+				if (object.Equals(this.btnInformacaoDoGps, value))
 					return;
 				this.btnInformacaoDoGps = value;
 				this.OnPropertyChanged(nameof(BtnInformacaoDoGps));

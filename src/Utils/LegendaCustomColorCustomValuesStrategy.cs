@@ -66,18 +66,17 @@ public class LegendaCustomColorCustomValuesStrategy : LegendWithPaint
         for (int i = 0; i < ordered.Count; i++)
         {
             var (index, color) = ordered[i];
-            float curValue = index;
 
             if (i == 0)
             {
-                AddToColorRanges((float.MinValue, -curValue), color);
-                AddToColorRanges((curValue, float.MaxValue), color);
+                AddToColorRanges((float.MinValue, -index), color);
+                AddToColorRanges((index, float.MaxValue), color);
             }
             else
             {
                 float prevValue = ordered[i - 1].index;
-                AddToColorRanges((-prevValue, -curValue), color);
-                AddToColorRanges((curValue, prevValue), color);
+                AddToColorRanges((-prevValue, -index), color);
+                AddToColorRanges((index, prevValue), color);
             }
         }
     }
