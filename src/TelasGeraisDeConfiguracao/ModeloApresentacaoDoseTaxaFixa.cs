@@ -90,8 +90,8 @@ public class ModeloApresentacaoDoseTaxaFixa : PresentationModelBase<IdentidadeTi
                     return;
 
                 // The controlling-device record is created with a fixed length of 3 metres.
-                var result2 = await RepositorioDispositivoControlandoPulverizacao.ObterOuInicializar(bus, identidadeControlador.IdentidadeDispositivo, identidadeControlador.IdentidadeDispositivo, (IdentidadeTipoControladorPulverizacao)tipoControlador.Valor, new Mathematics.Model.Dimensions.Length.Metre(3)).WithSync();
-                if (result2.TryGetValue(out dispositivoControlando, out _))
+                var resultInicializado = await RepositorioDispositivoControlandoPulverizacao.ObterOuInicializar(bus, identidadeControlador.IdentidadeDispositivo, identidadeControlador.IdentidadeDispositivo, (IdentidadeTipoControladorPulverizacao)tipoControlador.Valor, new Mathematics.Model.Dimensions.Length.Metre(3)).WithSync();
+                if (resultInicializado.TryGetValue(out dispositivoControlando, out _))
                 {
                     Dose1 = Dose1Inicio = dispositivoControlando.Parametros.Dose1 ?? 0f;
                     Dose2 = dispositivoControlando.Parametros.Dose2 ?? 0f;
