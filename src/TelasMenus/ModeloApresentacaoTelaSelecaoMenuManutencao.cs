@@ -33,8 +33,8 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao : PresentationModelBase
 
     protected override Task OnRunStarting(IdentidadeTipoControlador input)
     {
-        // The value is stored without checks; the caller shown sends the spraying entry or a
-        // default instance.
+        // The value is stored without checks; the install menu that opens this screen sends the
+        // spraying entry or a default instance.
         identidadeTipoControladorPulverizacao = input;
         return Task.CompletedTask;
     }
